@@ -1,0 +1,76 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Moves in a straight line each frame and is destroyed past its range, on hitting an enemy, or on
+/// a wall.
+/// </summary>
+public class Bullet : MonoBehaviour
+{
+    private float speed = 10f;
+    private Vector3 direction;
+    public float dmg;
+    private float knockback;
+    private float bulletRange;
+    /// <summary>
+    /// Holds the 2D distance travelled from the spawn point, ignoring z.
+    /// </summary>
+    private double distanceNormalized;
+    private Vector3 initialPosition;
+
+    public void SetDirection(Vector3 direction)
+    {
+        this.direction = direction;
+    }
+
+    public void SetRange(float bulletRange)
+    {
+        this.bulletRange = bulletRange;
+    }
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        initialPosition = transform.position;
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        // For example, moving from (0,0) to (3,4) gives 5.
+        distanceNormalized = Math.Sqrt((transform.position.x - initialPosition.x) * (transform.position.x - initialPosition.x) + (transform.position.y - initialPosition.y) * (transform.position.y - initialPosition.y));
+
+        if(distanceNormalized > bulletRange)
+        {
+            Destroy(gameObject);
+        }
+
+        // Direction is not normalised, so speed scales with its length; aiming farther from the
+        // player fires faster bullets.
+        transform.position += direction * speed * Time.deltaTime;
+    }
+
+
+
+    void OnTriggerEnter2D(Collider2D other)
+    {
+        if (other.CompareTag("Enemy"))
+        {
+            other.GetComponent<DefensiveStats>().ChangeHealth(dmg, false);
+
+            if(other.GetComponent<EnemyScript>() != null) 
+            {
+                other.GetComponent<EnemyScript>().IsHit(knockback);
+            }
+            
+            // Destroyed on the first enemy, so one bullet damages at most one target.
+            Destroy(gameObject);
+        }
+        
+        if (other.CompareTag("Wall"))
+        {
+            Destroy(gameObject);
+        }
+        
+    }
+}
