@@ -73,7 +73,7 @@ public class PlungeLogic : MonoBehaviour
             foreach (Collider2D enemyCollider in Physics2D.OverlapCircleAll(gameObject.transform.position, radius, enemyLayers))
             {
                 // Every collider on an enemy layer needs DefensiveStats, or this throws.
-                enemyCollider.GetComponent<DefensiveStats>().ChangeHealth(dmg);
+                enemyCollider.GetComponent<DefensiveStats>().ChangeHealth(dmg, false);
                 if (enemyCollider.GetComponent<EnemyScript>() != null)
                 {
                     enemyCollider.GetComponent<EnemyScript>().IsHit(3);

@@ -90,7 +90,7 @@ public class PlungeSaberLogic : MonoBehaviour
             // EnemyScript.
             if (!enemyCollider.GetComponent<EnemyScript>().WasHit())
             {
-                enemyCollider.GetComponent<DefensiveStats>().ChangeHealth(dmg);
+                enemyCollider.GetComponent<DefensiveStats>().ChangeHealth(dmg, false);
                 enemyCollider.GetComponent<EnemyScript>().IsHit(0);
             }
         }

@@ -1,0 +1,178 @@
+// Stand-in for the Unity engine, written for this project so that the game's scripts build and
+// run without Unity: 2D colliders, overlap and ray queries, and trigger enter/exit messages.
+// There is no collision response: the scripts move everything themselves.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Tilemaps;
+
+namespace UnityEngine
+{
+    public abstract class Collider2D : Behaviour
+    {
+        public bool isTrigger;
+        public Vector2 offset;
+        internal Vector2 Center => (Vector2)transform.position + offset;
+        internal abstract bool Contains(Vector2 p);
+        internal abstract bool Touches(Vector2 center, float radius);
+        internal abstract bool TouchesBox(Vector2 min, Vector2 max);
+        internal abstract (Vector2 min, Vector2 max) Bounds { get; }
+
+        internal bool Overlaps(Collider2D other)
+        {
+            if (other is CircleCollider2D c) return Touches(c.Center, c.radius);
+            if (other is TilemapCollider2D) return this is TilemapCollider2D ? false : other.Overlaps(this);
+            var (min, max) = other.Bounds;
+            return TouchesBox(min, max);
+        }
+
+        /// <summary>The distance along a ray to where it first meets this collider, or -1.</summary>
+        internal virtual float Entry(Vector2 origin, Vector2 direction, float distance)
+        {
+            for (float d = 0; d <= distance; d += 0.05f)
+                if (Contains(origin + direction * d)) return d;
+            return -1;
+        }
+    }
+
+    public class CircleCollider2D : Collider2D
+    {
+        public float radius = 0.5f;
+        internal override bool Contains(Vector2 p) => Vector2.Distance(p, Center) <= radius;
+        internal override bool Touches(Vector2 center, float r) => Vector2.Distance(center, Center) <= r + radius;
+        internal override bool TouchesBox(Vector2 min, Vector2 max) => BoxCollider2D.CircleMeetsBox(Center, radius, min, max);
+        internal override (Vector2, Vector2) Bounds => (Center - Vector2.one * radius, Center + Vector2.one * radius);
+    }
+
+    public class BoxCollider2D : Collider2D
+    {
+        public Vector2 size = Vector2.one;
+        internal override (Vector2, Vector2) Bounds => (Center - size / 2, Center + size / 2);
+        internal override bool Contains(Vector2 p)
+        {
+            var (min, max) = Bounds;
+            return p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y;
+        }
+        internal override bool Touches(Vector2 center, float r)
+        {
+            var (min, max) = Bounds;
+            return CircleMeetsBox(center, r, min, max);
+        }
+        internal override bool TouchesBox(Vector2 min, Vector2 max)
+        {
+            var (a, b) = Bounds;
+            return a.x <= max.x && b.x >= min.x && a.y <= max.y && b.y >= min.y;
+        }
+        internal static bool CircleMeetsBox(Vector2 c, float r, Vector2 min, Vector2 max)
+        {
+            Vector2 nearest = new Vector2(Mathf.Clamp(c.x, min.x, max.x), Mathf.Clamp(c.y, min.y, max.y));
+            return Vector2.Distance(nearest, c) <= r;
+        }
+    }
+
+    /// <summary>Every tile of the Tilemap on the same object is a unit box.</summary>
+    public class TilemapCollider2D : Collider2D
+    {
+        private Tilemap Map => GetComponent<Tilemap>();
+        internal override (Vector2, Vector2) Bounds => (Vector2.zero, Vector2.zero);
+        internal override bool Contains(Vector2 p) => Map != null && Map.HasTile(Map.WorldToCell(p));
+        internal override bool Touches(Vector2 center, float r) =>
+            TouchesBox(center - Vector2.one * r, center + Vector2.one * r, cell => CircleMeetsCell(center, r, cell));
+        internal override bool TouchesBox(Vector2 min, Vector2 max) => TouchesBox(min, max, cell => true);
+        private bool TouchesBox(Vector2 min, Vector2 max, Func<Vector3Int, bool> test)
+        {
+            Tilemap map = Map;
+            if (map == null || map.Count == 0) return false;
+            Vector3 origin = map.transform.position;
+            int x0 = Mathf.FloorToInt(min.x - origin.x), x1 = Mathf.FloorToInt(max.x - origin.x);
+            int y0 = Mathf.FloorToInt(min.y - origin.y), y1 = Mathf.FloorToInt(max.y - origin.y);
+            if ((long)(x1 - x0 + 1) * (y1 - y0 + 1) > map.Count)
+                return map.Cells.Any(c => c.x >= x0 && c.x <= x1 && c.y >= y0 && c.y <= y1 && test(c));
+            for (int x = x0; x <= x1; x++)
+                for (int y = y0; y <= y1; y++)
+                {
+                    Vector3Int cell = new Vector3Int(x, y, 0);
+                    if (map.HasTile(cell) && test(cell)) return true;
+                }
+            return false;
+        }
+        private bool CircleMeetsCell(Vector2 c, float r, Vector3Int cell)
+        {
+            Vector2 min = (Vector2)Map.CellToWorld(cell);
+            return BoxCollider2D.CircleMeetsBox(c, r, min, min + Vector2.one);
+        }
+    }
+
+    public class Rigidbody2D : Component
+    {
+        public Vector2 velocity;
+    }
+
+    public struct RaycastHit2D
+    {
+        public Collider2D collider;
+        public Vector2 point;
+        public float distance;
+        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
+    }
+
+    public static class Physics2D
+    {
+        private static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
+
+        internal static void Forget() => touching.Clear();
+
+        private static IEnumerable<Collider2D> Query(int layerMask) =>
+            Engine.LiveColliders().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0);
+
+        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = -1) =>
+            Query(layerMask).Where(c => c.Touches(point, radius)).ToArray();
+        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = -1) =>
+            OverlapCircleAll(point, radius, layerMask).FirstOrDefault();
+        public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = -1) =>
+            Query(layerMask).Where(c => c.Contains(point)).ToArray();
+        public static Collider2D OverlapPoint(Vector2 point, int layerMask = -1) =>
+            OverlapPointAll(point, layerMask).FirstOrDefault();
+
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = 100f, int layerMask = -1)
+        {
+            RaycastHit2D best = default;
+            float nearest = float.MaxValue;
+            foreach (Collider2D c in Query(layerMask))
+            {
+                float d = c.Entry(origin, direction.normalized, Math.Min(distance, nearest));
+                if (d >= 0 && d < nearest)
+                {
+                    nearest = d;
+                    best = new RaycastHit2D { collider = c, distance = d, point = origin + direction.normalized * d };
+                }
+            }
+            return best;
+        }
+
+        /// <summary>After FixedUpdate: pairs with a trigger that start or stop overlapping get their messages.</summary>
+        internal static void Step()
+        {
+            List<Collider2D> live = Engine.LiveColliders().ToList();
+            HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
+            for (int i = 0; i < live.Count; i++)
+                for (int j = i + 1; j < live.Count; j++)
+                {
+                    Collider2D a = live[i], b = live[j];
+                    if ((a.isTrigger || b.isTrigger) && a.gameObject != b.gameObject && a.Overlaps(b)) now.Add((a, b));
+                }
+            foreach (var (a, b) in now.Where(p => !touching.Contains(p)).ToList())
+            {
+                Engine.SendTrigger(a.gameObject, "OnTriggerEnter2D", b);
+                Engine.SendTrigger(b.gameObject, "OnTriggerEnter2D", a);
+            }
+            foreach (var (a, b) in touching.Where(p => !now.Contains(p)).ToList())
+            {
+                if (Object.Dead(a) || Object.Dead(b) || !a.gameObject.activeInHierarchy || !b.gameObject.activeInHierarchy) continue;
+                Engine.SendTrigger(a.gameObject, "OnTriggerExit2D", b);
+                Engine.SendTrigger(b.gameObject, "OnTriggerExit2D", a);
+            }
+            touching = now;
+        }
+    }
+}
