@@ -38,6 +38,7 @@ namespace UnityEngine.Tilemaps
         public TileBase GetTile(Vector3Int cell) => tiles.TryGetValue((cell.x, cell.y), out TileBase t) ? t : null;
         public bool HasTile(Vector3Int cell) => tiles.ContainsKey((cell.x, cell.y));
         public void ClearAllTiles() => tiles.Clear();
+        public int GetUsedTilesCount() => tiles.Count;
 
         public Vector3Int WorldToCell(Vector3 world)
         {
