@@ -9,6 +9,7 @@ using System.Reflection;
 using System.Text;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityEngine.EventSystems;
 using UnityEngine.Tilemaps;
 using UnityEngine.UI;
@@ -211,7 +212,8 @@ public class Host
                 AudioSource s => $"AudioSource {s.clip?.name ?? "none"} volume {s.volume:0.00}{(s.isPlaying ? " playing" : "")}{(s.LastOneShot != null ? " last " + s.LastOneShot.name : "")}",
                 Slider s => $"Slider {s.value:0.00}",
                 Tilemap m => $"Tilemap {m.GetUsedTilesCount()} tiles",
-                _ => null,
+                _ => c.GetType().GetFields().Where(f => f.FieldType == typeof(AudioMixer)).Select(f => f.GetValue(c) as AudioMixer)
+                    .Where(m => m != null).Select(m => "AudioMixer " + string.Join(" ", m.Parameters.Select(p => p.Key + "=" + p.Value))).FirstOrDefault(),
             };
             if (shown != null) text.Append(" [").Append(shown).Append(']');
         }

@@ -47,7 +47,9 @@ public class AbilityUse : MonoBehaviour
     }
     public float GetCooldownTimerNormalized()
     {
-        // Before the first activation abilityCooldown is 0, so this divides by zero.
+        // Before the first activation there is no cooldown yet, so the ability shows as ready.
+        if (abilityCooldown == 0)
+            return 1;
         return 1 - (cooldown / abilityCooldown);
     }
     private void Start()

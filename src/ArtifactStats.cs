@@ -33,9 +33,8 @@ public class ArtifactStats : ScriptableObject
             }
             else if (maxHealth < 0)
             {
-                // The value is already negative, so the text gets two minus signs, for example -5
-                // gives "--5 hp".
-                tooltip = tooltip + "-" + maxHealth.ToString() + " hp\n";
+                // The value already carries its minus sign, for example -5 gives "-5 hp".
+                tooltip = tooltip + maxHealth.ToString() + " hp\n";
             }
 
             if (def > 0)
@@ -44,7 +43,7 @@ public class ArtifactStats : ScriptableObject
             }
             else if (def < 0)
             {
-                tooltip = tooltip + "-" + def.ToString() + " def\n";
+                tooltip = tooltip + def.ToString() + " def\n";
             }
 
             if (damageBuff > 0)
@@ -53,7 +52,7 @@ public class ArtifactStats : ScriptableObject
             }
             else if (damageBuff < 0)
             {
-                tooltip = tooltip + "-" + damageBuff.ToString() + " atk%\n";
+                tooltip = tooltip + damageBuff.ToString() + " atk%\n";
             }
 
             if (maxMana > 0)
@@ -62,7 +61,7 @@ public class ArtifactStats : ScriptableObject
             }
             else if (maxMana < 0)
             {
-                tooltip = tooltip + "-" + maxMana.ToString() + " maxMana\n";
+                tooltip = tooltip + maxMana.ToString() + " maxMana\n";
             }
 
             if (manaRegen > 0)
@@ -71,7 +70,7 @@ public class ArtifactStats : ScriptableObject
             }
             else if (manaRegen < 0)
             {
-                tooltip = tooltip + "-" + manaRegen.ToString() + " manaRegen\n";
+                tooltip = tooltip + manaRegen.ToString() + " manaRegen\n";
             }
 
             // Cooldown reduction and speed are multipliers, so 1 is the neutral value and prints

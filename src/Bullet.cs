@@ -20,7 +20,9 @@ public class Bullet : MonoBehaviour
 
     public void SetDirection(Vector3 direction)
     {
-        this.direction = direction;
+        // Only the aim is kept, so the bullet flies at speed units a second however far the mouse
+        // is.
+        this.direction = direction.normalized;
     }
 
     public void SetRange(float bulletRange)
@@ -45,8 +47,6 @@ public class Bullet : MonoBehaviour
             Destroy(gameObject);
         }
 
-        // Direction is not normalised, so speed scales with its length; aiming farther from the
-        // player fires faster bullets.
         transform.position += direction * speed * Time.deltaTime;
     }
 

@@ -104,8 +104,9 @@ public class EnemyScript : MonoBehaviour
             return;
         }
 
-        // Until a path exists the enemy stays still, and attack and hit handling wait too.
-        if(pathToPlayer.path == null)
+        // Until a path exists the enemy stays still, and attack and hit handling wait too. An empty
+        // path means the enemy already stands on the player's cell.
+        if(pathToPlayer.path == null || pathToPlayer.path.Count == 0)
         {
             return;
         }

@@ -98,7 +98,7 @@ public class InventoryItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEn
         // placed.
         if(InvPreviousParent.itemType == Item.ItemType.Shop)
         {
-            price = InventoryManager.Instance.GetCoinCost();
+            price = InventoryManager.Instance.GetCoinCost(InvPreviousParent);
             canProceed = XPManager.Instance.CanAddCoins(-price);
             if (!canProceed) { transform.SetParent(parentBeforeDrag); }
             else
@@ -215,6 +215,9 @@ public class InventoryItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEn
             // stat or coin change.
             transform.SetParent(parentBeforeDrag);
         }
+        // Both slots record the item they now hold, whichever way the drop went.
+        InvParent.inventoryItem = InvParent.GetComponentInChildren<InventoryItem>();
+        InvPreviousParent.inventoryItem = InvPreviousParent.GetComponentInChildren<InventoryItem>();
         // Re-enables raycasts so the item can be hovered and dragged again.
         image.raycastTarget = true;
     }

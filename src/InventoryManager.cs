@@ -11,7 +11,7 @@ public class InventoryManager : MonoBehaviour
     public static InventoryManager Instance { get; private set; }
     public event EventHandler OnWeaponChaged;
 
-    private int coinsCost;
+    private int[] coinsCost;
     private int randomHealth;
     private int randomDef;
     private int randomMovement;
@@ -255,6 +255,7 @@ public class InventoryManager : MonoBehaviour
     private void Awake()
     {
         Instance = this;
+        coinsCost = new int[shopSlots.Length];
 
         defensiveStats = player.GetComponent<DefensiveStats>();
         offensiveStats = player.GetComponent<OffensiveStats>();
@@ -487,9 +488,9 @@ public class InventoryManager : MonoBehaviour
         return false;
     }
 
-    public int GetCoinCost()
+    public int GetCoinCost(InventorySlot shopSlot)
     {
-        return coinsCost;
+        return coinsCost[Array.IndexOf(shopSlots, shopSlot)];
     }
     public void SetShopItem(int index, int price, Item item)
     {
@@ -498,8 +499,8 @@ public class InventoryManager : MonoBehaviour
             Destroy(shopSlots[index].transform.GetChild(0).gameObject);
         }
 
-        // Only one cost is stored, so the last listed item's price overwrites the others.
-        coinsCost = price;
+        // Each shop slot keeps the price shown under it.
+        coinsCost[index] = price;
         itemPrice[index].text = price.ToString() + " coins";
         SpawnNewItem(item, shopSlots[index]);
 
@@ -510,12 +511,13 @@ public class InventoryManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Creates a new item object as a child of the slot. It does not set slot.inventoryItem itself.
+    /// Creates a new item object as a child of the slot and records it as the slot's item.
     /// </summary>
     public void SpawnNewItem(Item item, InventorySlot slot)
     {
         GameObject newItemGO = Instantiate(invetoryItemPrefab, slot.transform);
         InventoryItem inventoryItem = newItemGO.GetComponent<InventoryItem>();
         inventoryItem.InitialiseItem(item);
+        slot.inventoryItem = inventoryItem;
     }
 }

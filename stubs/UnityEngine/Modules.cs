@@ -76,6 +76,7 @@ namespace UnityEngine.Audio
             return true;
         }
         public bool GetFloat(string name, out float value) => parameters.TryGetValue(name, out value);
+        public IReadOnlyDictionary<string, float> Parameters => parameters;
     }
 }
 
