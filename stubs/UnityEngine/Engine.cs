@@ -40,6 +40,7 @@ namespace UnityEngine
         /// <summary>Forgets every object, scene, timer and setting, as a fresh start of the player would.</summary>
         public static void Reset()
         {
+            foreach (GameObject go in objects.ToList()) Kill(go);
             objects.Clear();
             colliders.Clear();
             sceneBuilders.Clear();
