@@ -128,4 +128,79 @@ public class DungeonTests
         play.Walk("Horizontal", -16);
         Assert.Empty(Play.Spawned("Enemy"));
     }
+
+    [Theory]
+    [InlineData(2, "Horizontal", "Explorer")]
+    [InlineData(5, "Vertical", "Mana")]
+    [InlineData(11, "Vertical", "Defensive")]
+    public void ChallengeRoomDebuffsThePlayerUntilCleared(int seed, string axis, string debuff)
+    {
+        using Play play = new Play(seed);
+        play.StartRun();
+        GameObject player = Play.Player;
+        float regen = player.GetComponent<PlayerManaStats>().GetManaRegen();
+        float speed = player.GetComponent<MovementScript>().GetAcceleration();
+        play.Walk(axis, 16);
+        Assert.Contains(debuff + " Debuff", play.Log);
+        List<GameObject> enemies = Play.Spawned("Enemy");
+        Assert.InRange(enemies.Count, 5, 9);
+        EnemyScript enemy = enemies[0].GetComponent<EnemyScript>();
+        Assert.Equal(0.3f, enemy.GetKnockbackDuration());
+        Assert.Equal(2f, enemy.GetAcceleration());
+        GameObject flashLight = Play.Field<GameObject>(PlayerDebuff.Instance, "flashLight");
+        Assert.Equal(debuff == "Explorer", flashLight.activeSelf);
+        Assert.Equal(debuff == "Mana" ? 0 : regen, player.GetComponent<PlayerManaStats>().GetManaRegen());
+
+        play.KillAll();
+        Assert.True(SpawnInRoom.Instance.GetCurrentRoomData().isCleared);
+        Assert.False(flashLight.activeSelf);
+        Assert.Equal(regen, player.GetComponent<PlayerManaStats>().GetManaRegen());
+        Assert.Equal(speed, player.GetComponent<MovementScript>().GetAcceleration());
+        Assert.Empty(play.Errors);
+    }
+
+    [Fact]
+    public void TreasureItemsArePickedUpAndEquipmentIsWorn()
+    {
+        using Play play = new Play(Seed);
+        play.StartRun().Walk("Vertical", 16);
+        List<GameObject> items = Play.Spawned("WorldItem");
+        Assert.InRange(items.Count, 2, 4);
+        Assert.True(SpawnInRoom.Instance.GetCurrentRoomData().isCleared);
+        List<string> names = items.Select(i => i.GetComponent<SpriteRenderer>().sprite.name).ToList();
+        DefensiveStats health = Play.Player.GetComponent<DefensiveStats>();
+        foreach (GameObject item in items) play.WalkTo(item.transform.position);
+        Assert.Empty(Play.Spawned("WorldItem"));
+        InventoryManager inventory = InventoryManager.Instance;
+        List<string> held = inventory.GetInventorySlotsItem().Concat(new[] { inventory.GetArmourSlotItem(), inventory.GetArtefactSlotItem() })
+            .Where(i => i != null).Select(i => i.name).ToList();
+        Assert.Equal(names.OrderBy(n => n), held.OrderBy(n => n));
+        Item armor = inventory.GetArmourSlotItem();
+        Assert.NotNull(armor);
+        Assert.True(armor.armorStats.GetArmorStat().isSet);
+        Assert.Equal(100 + armor.armorStats.GetArmorStat().maxHealth, health.GetMaxHealth());
+        Assert.Equal(2 + armor.armorStats.GetArmorStat().def, health.GetDef());
+    }
+
+    [Fact]
+    public void MedkitHealsAndAFullInventoryLeavesItemsOnTheFloor()
+    {
+        using Play play = new Play(Seed);
+        play.StartRun();
+        DefensiveStats health = Play.Player.GetComponent<DefensiveStats>();
+        health.ChangeHealth(52, false);
+        WorldItem prefab = Play.Field<WorldItem>(SpawnInRoom.Instance, "worldItem");
+        WorldItem medkit = Object.Instantiate(prefab, new Vector3(9, 10), Quaternion.identity);
+        medkit.SetItem(medkit.GetMedkit());
+        play.Walk("Vertical", 2);
+        Assert.Equal(80f, health.GetHealth());
+        Assert.True(medkit == null);
+
+        for (int i = 0; i < 9; i++) play.Do("button Demo PickupItem 0");
+        Assert.All(InventoryManager.Instance.GetInventorySlotsItem(), Assert.NotNull);
+        WorldItem armor = Object.Instantiate(prefab, new Vector3(9, 7), Quaternion.identity);
+        armor.SetItem(Play.Field<Item[]>(Play.Find("Demo").GetComponent<DemoScript>(), "itemsToPickup")[0]);
+        play.Walk("Vertical", -3);
+        Assert.False(armor == null);
+    }
 }
