@@ -70,4 +70,131 @@ public class CombatTests
         Assert.Equal(33f, enemy.GetComponent<DefensiveStats>().GetMaxHealth(), 3);
         Assert.Equal(5.5f, enemy.GetDamageLower(), 3);
     }
+
+    private static Vector3 At(string name) => Play.Find(name).transform.position;
+
+    [Fact]
+    public void PlayerMovesDodgesAndAimsAtTheMouse()
+    {
+        using Play play = new Play(2);
+        play.StartRun().Do("mouse 20 8", "axis Horizontal 1", "frames 2");
+        float x = At("Player").x;
+        play.Do("frames 1");
+        Assert.Equal(0.14f, At("Player").x - x, 3);
+        Animator animator = Play.Player.GetComponent<Animator>();
+        Assert.Equal("Movement_Right", animator.State);
+        Assert.Equal(1f, animator.speed);
+        Assert.Equal(At("Player") + new Vector3(1, 0), At("AttackPoint"));
+
+        x = At("Player").x;
+        play.Do("press LeftShift", "frames 3");
+        Assert.Equal(0.14f + 3 * 0.42f, At("Player").x - x, 3);
+        x = At("Player").x;
+        play.Do("press LeftShift", "frames 3");
+        Assert.Equal(4 * 0.14f, At("Player").x - x, 3);
+        Assert.True(At("Main Camera").x > 9.2f && At("Main Camera").x < At("Player").x);
+
+        play.Do("axis Horizontal 0", "mouse 0 20", "frames 60");
+        x = At("Player").x;
+        play.Do("press LeftShift", "frames 3");
+        Assert.Equal(x, At("Player").x);
+        Assert.Equal("Movement_UpLeft", animator.State);
+        Assert.Equal(0f, animator.speed);
+        Assert.Empty(play.Errors);
+    }
+
+    [Fact]
+    public void HitPlayerIsKnockedBackFlashesAndIsBrieflyInvincible()
+    {
+        using Play play = new Play(2);
+        play.StartRun().Do("frames 1");
+        MovementScript movement = Play.Player.GetComponent<MovementScript>();
+        SpriteRenderer sprite = Play.Player.GetComponent<SpriteRenderer>();
+        movement.IsHit(Vector2.right);
+        Assert.Equal(Color.red, sprite.color);
+        Assert.True(movement.IsInvincible());
+        play.Do("frames 10");
+        Assert.Equal(9 + 7 * 1.2f * 0.02f * 10, At("Player").x, 2);
+        movement.IsHit(Vector2.right);
+        play.Do("frames 10");
+        Assert.Equal(9 + 7 * 1.2f * 0.02f * 10, At("Player").x, 2);
+        play.Do("frames 30");
+        Assert.False(movement.IsInvincible());
+        Assert.Equal(Color.white, sprite.color);
+        Assert.Equal("PlayerHittedSound", Play.Find("Audio").GetComponents<AudioSource>()[1].LastOneShot.name);
+    }
+
+    /// <summary>An enemy from the room prefab, placed beside the player in the spawn room.</summary>
+    private static GameObject EnemyBeside(Play play, Vector3 at)
+    {
+        GameObject enemy = Object.Instantiate(Play.Field<GameObject>(SpawnInRoom.Instance, "enemy"), at, Quaternion.identity);
+        play.Do("frames 1");
+        return enemy;
+    }
+
+    [Fact]
+    public void SwingHurtsEnemiesInReachAndWaitsForTheAttackDelay()
+    {
+        using Play play = new Play(2);
+        play.StartRun();
+        GameObject near = EnemyBeside(play, new Vector3(10.8f, 8));
+        GameObject far = EnemyBeside(play, new Vector3(13, 8));
+        DefensiveStats stats = near.GetComponent<DefensiveStats>();
+        play.Do("mouse 12 8", "frames 20", "fire");
+        Assert.Equal(30 - (10 - 1), stats.GetHealth());
+        Assert.Equal(30, far.GetComponent<DefensiveStats>().GetHealth());
+        Assert.True(near.GetComponent<EnemyScript>().WasHit());
+        Assert.Equal("SwordSwing", Play.Find("Audio").GetComponents<AudioSource>()[1].LastOneShot.name);
+        play.Do("frames 5", "fire");
+        Assert.Equal(21, stats.GetHealth());
+        play.Do("frames 20", "fire");
+        Assert.Equal(12, stats.GetHealth());
+    }
+
+    [Fact]
+    public void EnemiesFollowAPathRoundInteriorWallsAndStrikeTheirTarget()
+    {
+        using Play play = new Play(2);
+        play.StartRun().Walk("Horizontal", -16);
+        GameObject enemy = Play.Spawned("Enemy")[0];
+        Grid grid = enemy.transform.GetChild(0).GetComponent<Grid>();
+        play.Do("frames 1");
+        Assert.NotEmpty(grid.path);
+        Node previous = grid.WorldPositionToGrid(enemy.transform.position);
+        foreach (Node node in grid.path)
+        {
+            Assert.True(node.walkable);
+            Assert.True(Mathf.Abs(node.gridX - previous.gridX) <= 1 && Mathf.Abs(node.gridY - previous.gridY) <= 1);
+            Assert.Null(Physics2D.OverlapPoint(node.worldPos, 1 << Scenes.InteriorLayer));
+            previous = node;
+        }
+        Assert.Same(grid.WorldPositionToGrid(At("Player")), previous);
+        Assert.True(grid.gridSizeX == 18 && grid.gridSizeY == 16);
+
+        DefensiveStats health = Play.Player.GetComponent<DefensiveStats>();
+        for (int i = 0; i < 600 && health.GetHealth() == 100; i++) play.Do("frames 1");
+        Assert.InRange(health.GetHealth(), 100 - 8 + 2, 100 - 5 + 2);
+        Assert.Contains(play.Log, l => l.StartsWith("Enemy hit player for"));
+        Assert.True(Play.Player.GetComponent<MovementScript>().IsInvincible());
+    }
+
+    [Fact]
+    public void DashingEnemyPlungesThenKeepsAwayForFiveSeconds()
+    {
+        using Play play = new Play(2, dash: true);
+        play.StartRun().Walk("Horizontal", -16);
+        DashEnemy dash = Play.Spawned("Grid").Select(g => g.GetComponent<DashEnemy>()).First();
+        Transform enemy = dash.transform.parent;
+        string State() => Play.Field<object>(dash, "state").ToString();
+        Assert.Equal("FollowingPlayer", State());
+        for (int i = 0; i < 1000 && State() == "FollowingPlayer"; i++) play.Do("frames 1");
+        Assert.Equal("AvoidingPlayer", State());
+        float distance = Vector2.Distance(enemy.position, At("Player"));
+        Assert.True(distance <= 2.5f);
+        play.Do("frames 100");
+        Assert.Equal("AvoidingPlayer", State());
+        Assert.True(Vector2.Distance(enemy.position, At("Player")) > distance);
+        play.Do("frames 160");
+        Assert.Equal("FollowingPlayer", State());
+    }
 }
