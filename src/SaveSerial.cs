@@ -432,8 +432,8 @@ public class SaveSerial : MonoBehaviour
 			return;
 		}
 
-		// First, clear any existing map data
-		RoomGenerator.Instance.Clear();
+		// LoadGame has cleared the old map already; roomData is now the generator's own list, which
+		// another Clear would empty.
 
 		// Create a dictionary to store rooms by their indices for easy lookup
 		Dictionary<int, RoomData> roomDataDict = new Dictionary<int, RoomData>();
