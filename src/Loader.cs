@@ -18,6 +18,8 @@ public static class Loader
     /// </summary>
     public static void Load(Scene targetScene)
     {
+        // Leaving a paused or game-over screen must not carry its stopped time into the next scene.
+        Time.timeScale = 1f;
         Loader.targetScene = targetScene;
         SceneManager.LoadScene(Scene.LoadingScene.ToString());
     }

@@ -19,6 +19,7 @@ public class MenuTests
         Assert.NotNull(Play.Find("Player"));
         play.Do("press Escape", "button PauseMenu ReturnToMenu", "frames 1");
         Assert.Equal("MainMenuScene", Engine.ActiveScene);
+        Assert.Equal(1f, Time.timeScale);
         Assert.Null(Play.Find("Player"));
         Assert.True(play.Host.Execute("frames 1"));
         Assert.False(play.Host.Execute("button Canvas Menu QuitGame"));
