@@ -42,16 +42,17 @@ public class AbilityTests
 
         play.Do("frames 250");
         float mana = Mana;
-        Character.SetCooldownMultiplier(0.5f);
+        InventoryManager.Instance.AddItem(ItemDatabase.Instance.GetItemByID("artifact_ninjaband"));
+        Assert.Equal(0.8f, Character.GetCooldownMultiplier());
         play.Do("press Q");
         Assert.InRange(Mana, mana - 20, mana - 19.9f);
         Assert.Equal(AbilityUse.AbilityState.active, Character.GetAbilityState());
         Assert.Equal(0f, cooldown.fillAmount);
         play.Do("frames 153");
         Assert.Equal(AbilityUse.AbilityState.cooldown, Character.GetAbilityState());
-        play.Do("frames 63");
+        play.Do("frames 100");
         Assert.InRange(cooldown.fillAmount, 0.45f, 0.55f);
-        play.Do("frames 65");
+        play.Do("frames 103");
         Assert.Equal(AbilityUse.AbilityState.ready, Character.GetAbilityState());
         Assert.InRange(cooldown.fillAmount, 0.99f, 1.01f);
     }
