@@ -35,7 +35,6 @@ namespace UnityEngine
         public static float fixedDeltaTime = 0.02f;
         public static float deltaTime => Engine.inFixedUpdate ? fixedDeltaTime : 0.02f * timeScale;
         public static float time => (float)Engine.time;
-        public static int frameCount => Engine.frameCount;
     }
 
     /// <summary>Input as the host sets it; a key or button press lasts one frame.</summary>
@@ -133,7 +132,6 @@ namespace UnityEngine
 
         public static float GetFloat(string key, float defaultValue = 0f) => Values().TryGetValue(key, out float v) ? v : defaultValue;
         public static void SetFloat(string key, float value) => Values()[key] = value;
-        public static bool HasKey(string key) => Values().ContainsKey(key);
         public static void Save() =>
             System.IO.File.WriteAllLines(File, Values().Select(p => p.Key + "=" + p.Value.ToString("R", CultureInfo.InvariantCulture)));
     }
@@ -158,7 +156,6 @@ namespace UnityEngine
         private Color[] pixels;
         public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[width * height]; }
         public void SetPixels(Color[] colors) => pixels = (Color[])colors.Clone();
-        public Color[] GetPixels() => (Color[])pixels.Clone();
         public void Apply() { }
     }
 

@@ -35,7 +35,6 @@ namespace UnityEngine.Tilemaps
                         if (i < tileArray.Length) SetTile(new Vector3Int(area.x + x, area.y + y, area.z + z), tileArray[i]);
         }
 
-        public TileBase GetTile(Vector3Int cell) => tiles.TryGetValue((cell.x, cell.y), out TileBase t) ? t : null;
         public bool HasTile(Vector3Int cell) => tiles.ContainsKey((cell.x, cell.y));
         public void ClearAllTiles() => tiles.Clear();
         public int GetUsedTilesCount() => tiles.Count;

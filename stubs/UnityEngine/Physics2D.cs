@@ -103,10 +103,9 @@ namespace UnityEngine
         }
     }
 
-    public class Rigidbody2D : Component
-    {
-        public Vector2 velocity;
-    }
+
+
+    public class Rigidbody2D : Component { }
 
     public struct RaycastHit2D
     {
