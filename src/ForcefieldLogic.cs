@@ -29,6 +29,12 @@ public class ForcefieldLogic : MonoBehaviour
         Destroy(this);
     }
 
+    private void OnDestroy()
+    {
+        // A removed logic stops listening, so a later ability change does not run it again.
+        abilityUse.OnAbilityChanged -= AbilityUse_OnAbilityChanged;
+    }
+
     /// <summary>
     /// Called right after AddComponent, so it runs before Start.
     /// </summary>

@@ -28,6 +28,12 @@ public class PlungeLogic : MonoBehaviour
         Destroy(this);
     }
 
+    private void OnDestroy()
+    {
+        // A removed logic stops listening, so a later ability change does not run it again.
+        gameObject.GetComponent<AbilityUse>().OnAbilityChanged -= AbilityUse_OnAbilityChanged;
+    }
+
     public void Initialize(float radius, float dmg, GameObject animation, LayerMask enemyLayers, LayerMask roomInterior)
     {
         this.radius = radius;
@@ -46,8 +52,6 @@ public class PlungeLogic : MonoBehaviour
         Vector3 mouseWorldPos = GameObject.Find("Main Camera").GetComponent<Camera>().ScreenToWorldPoint(mousePos);
         mouseWorldPos.z = 0f;
         Jump(mouseWorldPos);
-        // The smoke is kept for 0.3 s after the jump.
-        Destroy(smokeAnimation, 0.3f);
         Destroy(this);
     }
 
@@ -69,6 +73,8 @@ public class PlungeLogic : MonoBehaviour
             // destroyed later.
             smokeAnimation = Instantiate(smokeAnimation, new Vector2(0, 0), Quaternion.identity);
             smokeAnimation.transform.SetParent(gameObject.transform, false);
+            // The smoke is kept for 0.3 s after the jump; without a jump it is still the prefab.
+            Destroy(smokeAnimation, 0.3f);
             //Damage
             foreach (Collider2D enemyCollider in Physics2D.OverlapCircleAll(gameObject.transform.position, radius, enemyLayers))
             {

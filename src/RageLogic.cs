@@ -25,6 +25,12 @@ public class RageLogic : MonoBehaviour
         Destroy(this);
     }
 
+    private void OnDestroy()
+    {
+        // A removed logic stops listening, so a later ability change does not run it again.
+        abilityUse.OnAbilityChanged -= AbilityUse_OnAbilityChanged;
+    }
+
     public void Initialize(float damageBoost, Sprite animation)
     {
         this.damageBoost = damageBoost;

@@ -49,6 +49,12 @@ public class WeaponRangedLogic : MonoBehaviour
         Destroy(this);
     }
 
+    private void OnDestroy()
+    {
+        // A removed logic stops listening, so a later ability change does not run it again.
+        abilityUse.OnAbilityChanged -= AbilityUse_OnAbilityChanged;
+    }
+
 
     public void Initialize(float attackDamage, float attackSpeed, float attackDelay, float bulletRange, float knockback, Item weaponItem, Bullet bullet, LayerMask enemyLayers)
     {

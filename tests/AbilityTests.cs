@@ -69,6 +69,9 @@ public class AbilityTests
         play.Do("frames 152");
         Assert.Equal(0f, stats.GetAttackPercent());
         Assert.Equal(0, Play.Find("CharacterAbility").transform.childCount);
+        XPManager.Instance.AddXp(50);
+        play.Do("button XPManager ChangeAbility");
+        Assert.Equal(0f, stats.GetAttackPercent());
     }
 
     [Fact]
@@ -81,6 +84,10 @@ public class AbilityTests
         Assert.Equal(30f, enemy.GetHealth());
         play.Do("frames 160");
         Assert.Null(Play.Find("CharacterAbility").GetComponent<CircleCollider2D>());
+        XPManager.Instance.AddXp(50);
+        play.Do("button XPManager ChangeAbility");
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Empty(play.Errors);
     }
 
     [Fact]
@@ -141,6 +148,7 @@ public class AbilityTests
         play.Do("mouse 12.5 8", "press E", "frames 1");
         Assert.Equal(new Vector3(12.5f, 8), At("Player"));
         Assert.Equal(6f, enemy.GetHealth());
+        Assert.Empty(play.Errors);
     }
 
     [Fact]
@@ -176,6 +184,10 @@ public class AbilityTests
         Assert.Null(Object.FindObjectOfType<Bullet>());
         play.Do("frames 200");
         Assert.Equal(AbilityUse.AbilityState.cooldown, WeaponAbility.GetAbilityState());
+        Assert.Equal("Bow", inventory.GetActiveSlotItem().name);
+        play.Do("button Demo PickupItem 2", "scroll -1");
+        Assert.Equal("Saber", inventory.GetActiveSlotItem().name);
+        play.Do("scroll 1");
         Assert.Equal("Bow", inventory.GetActiveSlotItem().name);
     }
 }

@@ -120,18 +120,22 @@ namespace UnityEngine
 
         internal static void RequestDestroy(Object obj, float delay)
         {
-            if (delay <= 0 && obj.isAsset && !(obj is GameObject) && !(obj is Component)) obj.destroyed = true;
+            if (obj.isAsset && (obj is GameObject || obj is Component))
+                Debug.LogError("Destroying assets is not permitted to avoid data loss.");
+            else if (obj.isAsset) obj.destroyed = true;
             else destroyQueue.Add((obj, time + delay));
         }
 
+        /// <summary>Destroys at once; OnDestroy runs on each behaviour that had woken.</summary>
         private static void Kill(Object obj)
         {
             if (obj.destroyed) return;
+            if (obj is MonoBehaviour mb && mb.awoken) Call(mb, "OnDestroy");
             obj.destroyed = true;
             if (obj is GameObject go)
             {
                 foreach (Transform child in go.transform.children.ToList()) Kill(child.gameObject);
-                foreach (Component c in go.components) c.destroyed = true;
+                foreach (Component c in go.components.ToList()) Kill(c);
                 go.transform.parent?.children.Remove(go.transform);
             }
             else if (obj is Component c)

@@ -30,7 +30,8 @@ namespace UnityEngine
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => !Dead(o);
-        public override bool Equals(object o) => o is Object other ? this == other : o is null && Dead(this);
+        /// <summary>Reference equality, so that collections never mistake one destroyed object for another.</summary>
+        public override bool Equals(object o) => ReferenceEquals(this, o);
         public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
         public override string ToString() => $"{name} ({GetType().FullName})";
 
