@@ -39,6 +39,8 @@ public class DefensiveStats : MonoBehaviour
 	public void SetHealthSave(float value)
 	{
 		health = value;
+		// The health bar shows the loaded health too.
+		OnHealthChanged?.Invoke(this, EventArgs.Empty);
 	}
 
 	//For save use only

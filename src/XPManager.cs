@@ -72,6 +72,8 @@ public class XPManager : MonoBehaviour
     public void SetCoins(int coins)
     {
         playerCoins = coins;
+        // The coins text shows loaded coins too.
+        coinsCount.text = playerCoins.ToString() + " coins";
     }
     
     public void SetCurrentLevel(int level)
@@ -82,6 +84,8 @@ public class XPManager : MonoBehaviour
     public void SetCurrentXp(float xp)
     {
         xpLevel = xp;
+        // The xp bar shows loaded experience too.
+        OnXpChanged?.Invoke(this, System.EventArgs.Empty);
     }
 
     public float GetXpPercentage()

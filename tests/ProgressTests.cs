@@ -100,7 +100,8 @@ public class ProgressTests
         string data;
         Vector3 position;
         int rooms;
-        float maxHealth;
+        float maxHealth, health;
+        int coins;
         using (Play play = new Play(2))
         {
             data = play.Data;
@@ -110,8 +111,8 @@ public class ProgressTests
             position = Play.Player.transform.position;
             rooms = RoomGenerator.Instance.rooms.Count;
             maxHealth = Play.Player.GetComponent<DefensiveStats>().GetMaxHealth();
-            float health = Play.Player.GetComponent<DefensiveStats>().GetHealth();
-            int coins = XPManager.Instance.GetCoins();
+            health = Play.Player.GetComponent<DefensiveStats>().GetHealth();
+            coins = XPManager.Instance.GetCoins();
             play.Do("press KeypadDivide");
             Assert.True(File.Exists(Path.Combine(data, "gamesave.dat")));
 
@@ -138,6 +139,9 @@ public class ProgressTests
             Assert.Equal(position, Play.Player.transform.position);
             Assert.Equal(rooms, RoomGenerator.Instance.rooms.Count);
             Assert.Equal("Saber", InventoryManager.Instance.GetWeaponSlotsItem()[1]?.name);
+            Assert.Equal(coins + " coins", Text("CoinsText"));
+            Assert.Equal(health / maxHealth, Bar("HealthBar").fillAmount, 3);
+            Assert.Equal(Xp.GetXpPercentage(), Bar("XPBar").fillAmount);
             again.Do("press DownArrow");
             Assert.False(File.Exists(Path.Combine(data, "gamesave.dat")));
         }
