@@ -104,9 +104,8 @@ public class EnemyScript : MonoBehaviour
             return;
         }
 
-        // Until a path exists the enemy stays still, and attack and hit handling wait too. An empty
-        // path means the enemy already stands on the player's cell.
-        if(pathToPlayer.path == null || pathToPlayer.path.Count == 0)
+        // Until a path exists the enemy stays still, and attack and hit handling wait too.
+        if(pathToPlayer.path == null)
         {
             return;
         }
@@ -114,7 +113,8 @@ public class EnemyScript : MonoBehaviour
         playerPosition = player.transform.position;
         // Steers toward the next path node rather than straight at the player, while distance
         // below is still measured in a straight line to the player.
-        movement = pathToPlayer.path[0].worldPos-(Vector2)transform.position;
+        // An empty path means the enemy already shares the player's cell, so it heads for the player.
+        movement = (pathToPlayer.path.Count > 0 ? pathToPlayer.path[0].worldPos : playerPosition)-(Vector2)transform.position;
         movement.Normalize(); // Normalize to ensure consistent speed
 
         // Calculate the distance between the enemy and the player

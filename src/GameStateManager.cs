@@ -113,6 +113,7 @@ public class GameStateManager : MonoBehaviour
                 levelUp = false;
                 gameOver = true;
                 Hide(inventoryUI);
+                Hide(playerTraits);
                 Hide(pauseMenu);
                 Hide(settingsMenu);
                 Show(gameOverUI);

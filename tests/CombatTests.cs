@@ -192,9 +192,9 @@ public class CombatTests
         float distance = Vector2.Distance(enemy.position, At("Player"));
         Assert.True(distance <= 2.5f);
         play.Do("frames 100");
-        Assert.Equal("AvoidingPlayer", State());
         Assert.True(Vector2.Distance(enemy.position, At("Player")) > distance);
-        play.Do("frames 160");
-        Assert.Equal("FollowingPlayer", State());
+        int avoided = 100;
+        for (; avoided < 300 && State() == "AvoidingPlayer"; avoided++) play.Do("frames 1");
+        Assert.InRange(avoided, 249, 252);
     }
 }

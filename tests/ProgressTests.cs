@@ -65,8 +65,10 @@ public class ProgressTests
         string save = Path.Combine(play.Data, "gamesave.dat");
         Assert.True(File.Exists(save));
         Play.Player.GetComponent<DefensiveStats>().ChangeHealth(1000, false);
-        play.Do("frames 1");
+        play.Do("frames 5");
         Assert.NotNull(Play.Find("GameOver"));
+        Assert.Null(Play.Find("PlayerTraits"));
+        Assert.Empty(play.Errors);
         Assert.Equal(0f, Time.timeScale);
         Assert.False(File.Exists(save));
         play.Do("press Escape");

@@ -29,9 +29,18 @@ namespace UnityEngine
         /// <summary>The distance along a ray to where it first meets this collider, or -1.</summary>
         internal virtual float Entry(Vector2 origin, Vector2 direction, float distance)
         {
-            for (float d = 0; d <= distance; d += 0.05f)
-                if (Contains(origin + direction * d)) return d;
-            return -1;
+            var (min, max) = Bounds;
+            float near = 0, far = distance;
+            for (int axis = 0; axis < 2; axis++)
+            {
+                float o = axis == 0 ? origin.x : origin.y, d = axis == 0 ? direction.x : direction.y;
+                float lo = axis == 0 ? min.x : min.y, hi = axis == 0 ? max.x : max.y;
+                if (Math.Abs(d) < 1e-6f) { if (o < lo || o > hi) return -1; continue; }
+                float t1 = (lo - o) / d, t2 = (hi - o) / d;
+                near = Math.Max(near, Math.Min(t1, t2));
+                far = Math.Min(far, Math.Max(t1, t2));
+            }
+            return near <= far ? near : -1;
         }
     }
 
@@ -42,6 +51,16 @@ namespace UnityEngine
         internal override bool Touches(Vector2 center, float r) => Vector2.Distance(center, Center) <= r + radius;
         internal override bool TouchesBox(Vector2 min, Vector2 max) => BoxCollider2D.CircleMeetsBox(Center, radius, min, max);
         internal override (Vector2, Vector2) Bounds => (Center - Vector2.one * radius, Center + Vector2.one * radius);
+        internal override float Entry(Vector2 origin, Vector2 direction, float distance)
+        {
+            Vector2 toCenter = Center - origin;
+            if (toCenter.magnitude <= radius) return 0;
+            float along = toCenter.x * direction.x + toCenter.y * direction.y;
+            float miss = toCenter.magnitude * toCenter.magnitude - along * along;
+            if (along < 0 || miss > radius * radius) return -1;
+            float d = along - (float)Math.Sqrt(radius * radius - miss);
+            return d <= distance ? d : -1;
+        }
     }
 
     public class BoxCollider2D : Collider2D
@@ -79,6 +98,12 @@ namespace UnityEngine
         internal override bool Touches(Vector2 center, float r) =>
             TouchesBox(center - Vector2.one * r, center + Vector2.one * r, cell => CircleMeetsCell(center, r, cell));
         internal override bool TouchesBox(Vector2 min, Vector2 max) => TouchesBox(min, max, cell => true);
+        internal override float Entry(Vector2 origin, Vector2 direction, float distance)
+        {
+            for (float d = 0; d <= distance; d += 0.05f)
+                if (Contains(origin + direction * d)) return d;
+            return -1;
+        }
         private bool TouchesBox(Vector2 min, Vector2 max, Func<Vector3Int, bool> test)
         {
             Tilemap map = Map;
@@ -137,7 +162,7 @@ namespace UnityEngine
         {
             RaycastHit2D best = default;
             float nearest = float.MaxValue;
-            foreach (Collider2D c in Query(layerMask))
+            foreach (Collider2D c in Query(layerMask).OrderBy(c => c is TilemapCollider2D))
             {
                 float d = c.Entry(origin, direction.normalized, Math.Min(distance, nearest));
                 if (d >= 0 && d < nearest)
