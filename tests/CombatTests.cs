@@ -179,6 +179,17 @@ public class CombatTests
     }
 
     [Fact]
+    public void EnemyOnThePlayersCellStillStrikes()
+    {
+        using Play play = new Play(2);
+        play.StartRun();
+        EnemyBeside(play, new Vector3(9.2f, 8.2f));
+        play.Do("frames 80");
+        Assert.True(Play.Player.GetComponent<DefensiveStats>().GetHealth() < 100);
+        Assert.Empty(play.Errors);
+    }
+
+    [Fact]
     public void DashingEnemyPlungesThenKeepsAwayForFiveSeconds()
     {
         using Play play = new Play(2, dash: true);
