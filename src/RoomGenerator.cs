@@ -786,6 +786,8 @@ public class RoomGenerator : MonoBehaviour
         randomInterior = UnityEngine.Random.Range(0, roomInteriors.Count);
         if (Input.GetKeyDown(KeyCode.F12))
         {
+            // The old level goes first, or its rooms would stay drawn and keep reporting old indices.
+            Clear();
             GenerateRooms(numberOfRooms, shopRooms, treasureRooms);
         }
         if (Input.GetKeyDown(KeyCode.F11))

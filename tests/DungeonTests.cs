@@ -59,6 +59,7 @@ public class DungeonTests
         AssertTiles();
         play.Do("press F12");
         AssertLevel();
+        AssertTiles();
         Assert.Equal(2, RoomGenerator.Instance.GetCurrentLevel());
         Assert.Empty(play.Errors);
     }
