@@ -86,9 +86,9 @@ public class PlungeSaberLogic : MonoBehaviour
         //Damage
         foreach (Collider2D enemyCollider in Physics2D.OverlapCircleAll(transform.position, radius, enemyLayers))
         {
-            // The WasHit check stops an enemy taking damage every physics step; colliders need
-            // EnemyScript.
-            if (!enemyCollider.GetComponent<EnemyScript>().WasHit())
+            // The WasHit check stops an enemy taking damage every physics step; only colliders with
+            // EnemyScript can answer it, so the boss is passed over.
+            if (enemyCollider.GetComponent<EnemyScript>() != null && !enemyCollider.GetComponent<EnemyScript>().WasHit())
             {
                 enemyCollider.GetComponent<DefensiveStats>().ChangeHealth(dmg, false);
                 enemyCollider.GetComponent<EnemyScript>().IsHit(0);

@@ -88,6 +88,9 @@ public class Weapon : MonoBehaviour
             objects.GetComponent<DefensiveStats>().ChangeHealth(attackDamage, false);
             if (objects.GetComponent<EnemyScript>() != null)
                 objects.GetComponent<EnemyScript>().IsHit(knockback);
+            // The boss reacts to a hit with its own state machine.
+            if (objects.GetComponent<BossScript>() != null)
+                objects.GetComponent<BossScript>().IsHit(knockback);
         }
     }
 

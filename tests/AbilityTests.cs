@@ -156,7 +156,9 @@ public class AbilityTests
     {
         using Play play = Start(weapon: 1);
         List<DefensiveStats> enemies = Enemies(play, 11f, 12.5f, 16f);
+        Object.Instantiate(Play.Field<GameObject>(SpawnInRoom.Instance, "boss"), new Vector3(13.5f, 9.5f), Quaternion.identity);
         play.Do("mouse 20 8", "press E", "frames 20");
+        Assert.Empty(play.Errors);
         Assert.InRange(At("Player").x, 9 + 15 * 0.3f - 0.1f, 9 + 15 * 0.32f + 0.1f);
         Assert.Equal(new[] { 16f, 16f, 30f }, enemies.Select(e => e.GetHealth()));
     }

@@ -37,12 +37,13 @@ public class CombatTests
         Assert.Equal(new[] { "START_WINDING_UP_EARTHQUAKE", "WINDING_UP_EARTHQUAKE", "EARTHQUAKE" }, states.TakeLast(3));
         Assert.Equal(new[] { "MOVING", "START_WINDING_UP_PLUNGE", "WINDING_UP_PLUNGE", "PLUNGING", "PAUSE" }, states.Take(5));
 
-        boss.IsHit(2);
+        Vector3 at = boss.transform.position;
+        play.WalkTo(new Vector2(at.x - 1.5f, at.y)).Do($"mouse {at.x} {at.y}", "fire");
         Assert.Equal("HIT", State(boss));
         play.Do("frames 30");
         Assert.Equal("IDLE", State(boss));
 
-        play.KillAll("Boss");
+        play.WalkTo(new Vector2(9, 47)).KillAll("Boss");
         Assert.Contains("BOSS DED", play.Log);
         Assert.True(SpawnInRoom.Instance.GetCurrentRoomData().isCleared);
         GameObject portal = Assert.Single(Play.Spawned("Portal"));
