@@ -73,7 +73,7 @@ public class Host
                 case "axis": Input.SetAxis(t[1], float.Parse(t[2])); break;
                 case "mouse": Input.mousePosition = ToScreen(new Vector3(float.Parse(t[1]), float.Parse(t[2]))); break;
                 case "button": Button(t); break;
-                case "slider": Need(t[1]).GetComponent<Slider>().value = float.Parse(t[2]); break;
+                case "slider": (Need(t[1]).GetComponent<Slider>() ?? throw new HostException("no slider on '" + t[1] + "'")).value = float.Parse(t[2]); break;
                 case "drag": Drag(t[1], t[2]); break;
                 case "hover": Hover(t[1]); break;
                 case "unhover": Unhover(); break;
