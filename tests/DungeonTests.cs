@@ -113,6 +113,9 @@ public class DungeonTests
         Assert.True(selected.activeSelf);
         Assert.Equal(new Color32(91, 91, 91, 128), (Color)cell.GetComponent<Image>().color);
         Assert.False(room.isCleared);
+        play.Walk("Horizontal", 4);
+        Assert.InRange(Play.Player.transform.position.x, -24f, -6.39f);
+        Assert.Equal(count, Play.Spawned("Enemy").Count);
 
         foreach (GameObject enemy in Play.Spawned("Enemy").Skip(1)) enemy.GetComponent<DefensiveStats>().ChangeHealth(10000, false);
         play.Do("frames 1");

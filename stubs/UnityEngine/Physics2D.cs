@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine, written for this project so that the game's scripts build and
-// run without Unity: 2D colliders, overlap and ray queries, and trigger enter/exit messages.
-// There is no collision response: the scripts move everything themselves.
+// run without Unity: 2D colliders, overlap and ray queries, trigger enter/exit messages, and one
+// collision response: each physics step pushes a Rigidbody2D's solid circle out of the solid
+// colliders of objects without a Rigidbody2D, the shortest way out. Bodies do not push each other.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -42,6 +43,13 @@ namespace UnityEngine
             }
             return near <= far ? near : -1;
         }
+
+        /// <summary>The shortest move that takes a circle out of this collider, zero when they do not meet.</summary>
+        internal virtual Vector2 PushOut(Vector2 center, float r, Func<Vector2, bool> solid)
+        {
+            var (min, max) = Bounds;
+            return BoxCollider2D.PushOutOfBox(center, r, min, max, solid);
+        }
     }
 
     public class CircleCollider2D : Collider2D
@@ -60,6 +68,12 @@ namespace UnityEngine
             if (along < 0 || miss > radius * radius) return -1;
             float d = along - (float)Math.Sqrt(radius * radius - miss);
             return d <= distance ? d : -1;
+        }
+        internal override Vector2 PushOut(Vector2 center, float r, Func<Vector2, bool> solid)
+        {
+            Vector2 away = center - Center;
+            float depth = radius + r - away.magnitude;
+            return depth <= 0 ? Vector2.zero : (away == Vector2.zero ? Vector2.up : away.normalized) * depth;
         }
     }
 
@@ -87,6 +101,25 @@ namespace UnityEngine
             Vector2 nearest = new Vector2(Mathf.Clamp(c.x, min.x, max.x), Mathf.Clamp(c.y, min.y, max.y));
             return Vector2.Distance(nearest, c) <= r;
         }
+        /// <summary>
+        /// A circle whose centre is outside the box leaves it away from the nearest point; one whose
+        /// centre is inside leaves by the nearest side that does not open onto another solid point.
+        /// </summary>
+        internal static Vector2 PushOutOfBox(Vector2 c, float r, Vector2 min, Vector2 max, Func<Vector2, bool> solid)
+        {
+            Vector2 away = c - new Vector2(Mathf.Clamp(c.x, min.x, max.x), Mathf.Clamp(c.y, min.y, max.y));
+            if (away != Vector2.zero) return away.magnitude < r ? away.normalized * (r - away.magnitude) : Vector2.zero;
+            var exits = new[]
+            {
+                (move: new Vector2(min.x - r - c.x, 0), beyond: new Vector2(min.x - 0.5f, c.y)),
+                (move: new Vector2(max.x + r - c.x, 0), beyond: new Vector2(max.x + 0.5f, c.y)),
+                (move: new Vector2(0, min.y - r - c.y), beyond: new Vector2(c.x, min.y - 0.5f)),
+                (move: new Vector2(0, max.y + r - c.y), beyond: new Vector2(c.x, max.y + 0.5f)),
+            }.OrderBy(e => e.move.magnitude).ToList();
+            foreach (var exit in exits)
+                if (!solid(exit.beyond)) return exit.move;
+            return exits[0].move;
+        }
     }
 
     /// <summary>Every tile of the Tilemap on the same object is a unit box.</summary>
@@ -98,6 +131,17 @@ namespace UnityEngine
         internal override bool Touches(Vector2 center, float r) =>
             TouchesBox(center - Vector2.one * r, center + Vector2.one * r, cell => CircleMeetsCell(center, r, cell));
         internal override bool TouchesBox(Vector2 min, Vector2 max) => TouchesBox(min, max, cell => true);
+        internal override Vector2 PushOut(Vector2 center, float r, Func<Vector2, bool> solid)
+        {
+            Vector2 moved = center;
+            TouchesBox(center - Vector2.one * r, center + Vector2.one * r, cell =>
+            {
+                Vector2 min = (Vector2)Map.CellToWorld(cell);
+                moved += BoxCollider2D.PushOutOfBox(moved, r, min, min + Vector2.one, solid);
+                return false;
+            });
+            return moved - center;
+        }
         internal override float Entry(Vector2 origin, Vector2 direction, float distance)
         {
             for (float d = 0; d <= distance; d += 0.05f)
@@ -178,6 +222,7 @@ namespace UnityEngine
         internal static void Step()
         {
             List<Collider2D> live = Engine.LiveColliders().ToList();
+            Separate(live);
             HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < live.Count; i++)
                 for (int j = i + 1; j < live.Count; j++)
@@ -197,6 +242,21 @@ namespace UnityEngine
                 Engine.SendTrigger(b.gameObject, "OnTriggerExit2D", a);
             }
             touching = now;
+        }
+
+        /// <summary>Pushes each body's solid circle out of the solid colliders of objects without a Rigidbody2D.</summary>
+        private static void Separate(List<Collider2D> live)
+        {
+            List<Collider2D> walls = live.Where(c => !c.isTrigger && c.GetComponent<Rigidbody2D>() == null).ToList();
+            Func<Vector2, bool> solid = p => walls.Any(w => w.Contains(p));
+            foreach (CircleCollider2D body in live.OfType<CircleCollider2D>().Where(c => !c.isTrigger && c.GetComponent<Rigidbody2D>() != null))
+                for (int pass = 0; pass < 4; pass++)
+                {
+                    Vector2 push = Vector2.zero;
+                    foreach (Collider2D wall in walls) push += wall.PushOut(body.Center + push, body.radius, solid);
+                    if (push == Vector2.zero) break;
+                    body.transform.position += (Vector3)push;
+                }
         }
     }
 }
