@@ -71,6 +71,7 @@ public class DefensiveStats : MonoBehaviour
 			if(fill)
 			health = maxHealth;
 		}
+		OnHealthChanged?.Invoke(this, EventArgs.Empty);
 	}
 
 	public void ChangeHealth(float valTaken, bool heal)

@@ -116,6 +116,15 @@ public class InventoryItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEn
         {
             transform.SetParent(parentAfterDrag);
             Destroy(InvParent.transform.GetChild(0).gameObject);
+            // Trashed equipment takes its stats with it.
+            if (InvPreviousParent.itemType == Item.ItemType.Artifact)
+            {
+                InventoryManager.Instance.SetArtifactStats(item, -1);
+            }
+            if (InvPreviousParent.itemType == Item.ItemType.Armor)
+            {
+                InventoryManager.Instance.SetArmorStats(item, -1);
+            }
         }
 
         // Counted before this item is placed, so 0 means the target slot is empty.

@@ -23,6 +23,8 @@ public class RageLogic : MonoBehaviour
         offensiveStats.ChangeAttackPercent(-damageBoost);
         Destroy(gameObject.transform.GetChild(0).gameObject);
         Destroy(this);
+        // Destroy waits for the frame's end; this frame's Update must not undo the boost again.
+        enabled = false;
     }
 
     private void OnDestroy()

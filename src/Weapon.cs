@@ -85,7 +85,8 @@ public class Weapon : MonoBehaviour
         {
             // Every collider on enemyLayers must carry DefensiveStats; EnemyScript is optional and
             // only needed for knockback.
-            objects.GetComponent<DefensiveStats>().ChangeHealth(attackDamage, false);
+            // The player's attack percent scales the swing: DamageDealt is 1.5 at 50%.
+            objects.GetComponent<DefensiveStats>().ChangeHealth(attackDamage * GetComponentInParent<OffensiveStats>().DamageDealt(), false);
             if (objects.GetComponent<EnemyScript>() != null)
                 objects.GetComponent<EnemyScript>().IsHit(knockback);
             // The boss reacts to a hit with its own state machine.

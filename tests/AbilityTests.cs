@@ -69,8 +69,10 @@ public class AbilityTests
         play.Do("frames 152");
         Assert.Equal(0f, stats.GetAttackPercent());
         Assert.Equal(0, Play.Find("CharacterAbility").transform.childCount);
+        play.Do("frames 260", "press Q", "frames 1");
+        Assert.Equal(50f, stats.GetAttackPercent());
         XPManager.Instance.AddXp(50);
-        play.Do("button XPManager ChangeAbility");
+        play.Do("button XPManager ChangeAbility", "button XPManager ChangeAbility");
         Assert.Equal(0f, stats.GetAttackPercent());
     }
 

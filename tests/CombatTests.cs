@@ -148,8 +148,8 @@ public class CombatTests
         Assert.Equal("SwordSwing", Play.Find("Audio").GetComponents<AudioSource>()[1].LastOneShot.name);
         play.Do("frames 5", "fire");
         Assert.Equal(21, stats.GetHealth());
-        play.Do("frames 20", "fire");
-        Assert.Equal(12, stats.GetHealth());
+        play.Do("button Demo PickupItem 1", "frames 20", "fire");
+        Assert.Equal(21 - (10 * 1.5f - 1), stats.GetHealth());
     }
 
     [Fact]

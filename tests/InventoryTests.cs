@@ -60,13 +60,17 @@ public class InventoryTests
         play.Do("drag ArmorSlot InventorySlot3");
         Assert.Equal(100f, Health.GetMaxHealth());
         Assert.Equal(7f, Play.Player.GetComponent<MovementScript>().GetAcceleration(), 3);
+        play.Do("drag InventorySlot3 ArmorSlot", "drag ArmorSlot TrashSlot");
+        Assert.Null(In("ArmorSlot"));
+        Assert.Equal(100f, Health.GetMaxHealth());
 
         play.Do("drag InventorySlot0 WeaponSlot1", "drag InventorySlot0 ArmorSlot");
         Assert.Equal("GlassCannonRing", In("InventorySlot0"));
         Assert.Null(In("WeaponSlot1"));
-        play.Do("drag InventorySlot0 TrashSlot");
-        Assert.Null(In("InventorySlot0"));
+        play.Do("drag InventorySlot0 ArtifactSlot", "drag ArtifactSlot TrashSlot");
+        Assert.Null(In("ArtifactSlot"));
         Assert.Null(In("TrashSlot"));
+        Assert.Equal(0f, Play.Player.GetComponent<OffensiveStats>().GetAttackPercent());
 
         play.Do("hover InventorySlot2");
         Assert.Equal("Glass Cannon\n\nHits hard, breaks easily.\n\n-20 hp\n+50 atk%\n\n", Play.Get<TextMeshProUGUI>("Tooltip").text);

@@ -88,7 +88,9 @@ public class ProgressTests
         player.GetComponent<PlayerManaStats>().ChangeMana(50);
         play.Do("frames 1");
         Assert.InRange(Bar("ManaBar").fillAmount, 0.5f, 0.502f);
-        play.Do("button Demo PickupItem 1", "frames 1");
+        play.Do("button Demo PickupItem 1");
+        Assert.Equal(75f / 80, Bar("HealthBar").fillAmount, 3);
+        play.Do("frames 1");
         Assert.Equal(new[] { "80", "2", "1", "1", "50%", "100", "50%" },
             new[] { "maxHealth", "def", "attack", "atttackSpeed", "damageBuff", "maxMana", "manaRegen" }.Select(s => Text(s + "Value")));
         Assert.Equal("maxHealthSymbol", Play.Get<Image>("maxHealthStat").sprite.name);
