@@ -192,6 +192,9 @@ public class InventoryManager : MonoBehaviour
         if (slot != null && slot.transform.childCount > 0)
         {
             GameObject.Destroy(slot.transform.GetChild(0).gameObject);
+            // The item leaves the slot at once (Destroy takes it at the frame's end), so what is
+            // loaded into the slot in this frame is all the slot holds.
+            slot.transform.GetChild(0).SetParent(null);
         }
     }
     public void AddItemToSpecificSlot(Item item, InventorySlot slot)
@@ -262,6 +265,8 @@ public class InventoryManager : MonoBehaviour
         manaStats = player.GetComponent<PlayerManaStats>();
         movementScript = player.GetComponent<MovementScript>();
         ability = abilityUse.GetComponent<AbilityUse>();
+        // Found here too, so a load at start-up can select the saved weapon.
+        weaponStats = FindObjectOfType<Weapon>();
     }
 
     public void AssignStarterWeapon()
@@ -279,13 +284,7 @@ public class InventoryManager : MonoBehaviour
 
     void Update()
     {
-        int dungeonLvl = RoomGenerator.Instance.GetCurrentLevel();
-        // Armor rolls are recomputed every frame and scale with dungeon level. At level 2 health
-        // falls in [90, 420) and defense in [0, 24), because integer Random.Range excludes the
-        // upper bound.
-        randomHealth = UnityEngine.Random.Range(15 * dungeonLvl * 3, 70 * dungeonLvl * 3);
-        randomDef = UnityEngine.Random.Range(0, 4 * dungeonLvl * 3);
-        randomMovement = UnityEngine.Random.Range(10, 17);
+        RollArmorStats();
         // When ChangeWeaponState turns this off, mouse-wheel weapon switching stops. Scrolling up
         // moves to a lower slot index and scrolling down moves to a higher one.
         if (changeWeapon)
@@ -305,6 +304,17 @@ public class InventoryManager : MonoBehaviour
         }
     }
 
+    private void RollArmorStats()
+    {
+        int dungeonLvl = RoomGenerator.Instance.GetCurrentLevel();
+        // Armor rolls are recomputed every frame and scale with dungeon level. At level 2 health
+        // falls in [90, 420) and defense in [0, 24), because integer Random.Range excludes the
+        // upper bound.
+        randomHealth = UnityEngine.Random.Range(15 * dungeonLvl * 3, 70 * dungeonLvl * 3);
+        randomDef = UnityEngine.Random.Range(0, 4 * dungeonLvl * 3);
+        randomMovement = UnityEngine.Random.Range(10, 17);
+    }
+
     public void ChangeWeaponState()
     {
         changeWeapon = !changeWeapon;
@@ -319,6 +329,20 @@ public class InventoryManager : MonoBehaviour
 
         InventoryItem item = weaponSlot.GetComponentInChildren<InventoryItem>();
         return item != null && item.item != null;
+    }
+
+    public int GetSelectedWeaponSlot()
+    {
+        return selectedSlot;
+    }
+
+    /// <summary>
+    /// Selects the given weapon slot as scrolling does (stepping down from the slot above it), or
+    /// the next lower one that holds a weapon.
+    /// </summary>
+    public void SelectWeaponSlot(int slot)
+    {
+        SelectWeaponSlot(slot + 1, false);
     }
 
     private void SelectWeaponSlot(int newValue, bool isIncreasing)
@@ -417,10 +441,11 @@ public class InventoryManager : MonoBehaviour
     {
         ArmorStats.ArmorStat tmpArmorStats = armorItem.armorStats.GetArmorStat();
 
-        // Armor that has not been rolled yet gets this frame's random values and keeps them from
-        // then on.
+        // Armor that has not been rolled yet gets a roll of its own, even before the first Update
+        // (a load at start-up), and keeps it from then on.
         if (!tmpArmorStats.isSet)
         {
+            RollArmorStats();
             tmpArmorStats = armorItem.armorStats.SetArmorStat(armorItem, randomHealth, randomDef, randomMovement);
         }
 

@@ -777,6 +777,12 @@ public class RoomGenerator : MonoBehaviour
     {
         this.rooms = rooms;
     }
+    //For save use only
+    public void SetLevelSave(int level, float scale)
+    {
+        currentLevel = level;
+        this.scale = scale;
+    }
     private void Update()
     {
         timeSpent += Time.deltaTime;

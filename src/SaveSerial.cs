@@ -92,6 +92,7 @@ public class SaveSerial : MonoBehaviour
 		if (inventoryManager != null)
 		{
 			save.inventorySaveData = new InventorySaveData();
+			save.inventorySaveData.selectedWeaponSlot = inventoryManager.GetSelectedWeaponSlot();
 			
 			// Save active item
 			Item activeItem = inventoryManager.GetActiveSlotItem();
@@ -249,18 +250,10 @@ public class SaveSerial : MonoBehaviour
 				List<RoomData> roomData = new List<RoomData>();
 				player.transform.position = new Vector2(save.PlayerPositionX, save.PlayerPositionY);
 
-				// Player health
-				player.GetComponent<DefensiveStats>().SetMaxHeathSave(save.PlayerMaxHealth);
-				player.GetComponent<DefensiveStats>().SetHealthSave(save.PlayerHealth);
-
 				// XP and currency (these are handled by XPManager)
 				xPManager.SetCoins(save.PlayerCurrency);
 				xPManager.SetCurrentLevel(save.PlayerLevel);
 				xPManager.SetCurrentXp(save.PlayerExp);
-
-				// Player Mana
-				player.GetComponent<PlayerManaStats>().SetMaxManaSave(save.PlayerMaxMana);
-				player.GetComponent<PlayerManaStats>().SetManaSave(save.PlayerMana);
 
 				// Room Generator
 				foreach (SaveableRoomData s in save.rooms)
@@ -281,6 +274,7 @@ public class SaveSerial : MonoBehaviour
 				}
 
 				RoomGenerator.Instance.setRoomData(roomData);
+				RoomGenerator.Instance.SetLevelSave(save.currentLevel, save.scale);
 				RegenerateMapFromSaveData(roomData, save.playerRoomIndex);
 
 				// Inventory
@@ -294,6 +288,17 @@ public class SaveSerial : MonoBehaviour
 						{
 							Debug.LogError("Failed to find InventoryManager instance!");
 							return false;
+						}
+
+						// The worn equipment gives its stats back, as unequipping does, before the slots
+						// are cleared.
+						if (inventoryManager.GetArmourSlotItem() != null)
+						{
+							inventoryManager.SetArmorStats(inventoryManager.GetArmourSlotItem(), -1);
+						}
+						if (inventoryManager.GetArtefactSlotItem() != null)
+						{
+							inventoryManager.SetArtifactStats(inventoryManager.GetArtefactSlotItem(), -1);
 						}
 
 						// Clear all slots before loading
@@ -378,6 +383,9 @@ public class SaveSerial : MonoBehaviour
 							}
 						}
 
+						// The saved weapon is selected as scrolling selects it, so Weapon and its ability follow.
+						inventoryManager.SelectWeaponSlot(save.inventorySaveData.selectedWeaponSlot);
+
 						// Load shop slot items
 						foreach (var slotData in save.inventorySaveData.shopSlotItems)
 						{
@@ -404,6 +412,15 @@ public class SaveSerial : MonoBehaviour
 				{
 					Debug.LogWarning("No inventory data found in save file");
 				}
+
+				// Health and mana are set after the equipment, whose share the saved maxima hold.
+				// Player health
+				player.GetComponent<DefensiveStats>().SetMaxHeathSave(save.PlayerMaxHealth);
+				player.GetComponent<DefensiveStats>().SetHealthSave(save.PlayerHealth);
+
+				// Player Mana
+				player.GetComponent<PlayerManaStats>().SetMaxManaSave(save.PlayerMaxMana);
+				player.GetComponent<PlayerManaStats>().SetManaSave(save.PlayerMana);
 
 				Debug.Log("Game loaded successfully!");
 				return true;

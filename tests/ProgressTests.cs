@@ -109,32 +109,42 @@ public class ProgressTests
         using (Play play = new Play(2))
         {
             data = play.Data;
-            play.StartRun().Walk("Horizontal", -16).KillAll().Do("button XPManager Ignore", "button Demo PickupItem 2", "button Demo PickupItem 0");
+            play.StartRun().Walk("Horizontal", -16).KillAll().Do("button XPManager Ignore", "button Demo PickupItem 2", "button Demo PickupItem 0", "scroll -1");
             XPManager.Instance.AddCoins(40);
-            Play.Player.GetComponent<DefensiveStats>().ChangeHealth(12, false);
+            DefensiveStats stats = Play.Player.GetComponent<DefensiveStats>();
+            stats.ChangeHealth(12, false);
             position = Play.Player.transform.position;
             rooms = RoomGenerator.Instance.rooms.Count;
-            maxHealth = Play.Player.GetComponent<DefensiveStats>().GetMaxHealth();
-            health = Play.Player.GetComponent<DefensiveStats>().GetHealth();
+            maxHealth = stats.GetMaxHealth();
+            health = stats.GetHealth();
             coins = XPManager.Instance.GetCoins();
+            float def = stats.GetDef(), speed = Play.Player.GetComponent<MovementScript>().GetAcceleration();
             play.Do("press KeypadDivide");
             Assert.True(File.Exists(Path.Combine(data, "gamesave.dat")));
 
-            play.Walk("Horizontal", 10).Do("button Demo PickupItem 1");
+            play.Walk("Horizontal", 10).Do("button Demo PickupItem 1", "scroll 1");
             XPManager.Instance.AddCoins(99);
-            play.Do("press KeypadMultiply", "frames 1");
+            play.Do("press KeypadMultiply", "frames 1", "press KeypadMultiply", "frames 1");
             Assert.Contains("Game loaded successfully!", play.Log);
             Assert.Equal(position, Play.Player.transform.position);
             Assert.Equal(coins, XPManager.Instance.GetCoins());
-            Assert.Equal(health, Play.Player.GetComponent<DefensiveStats>().GetHealth());
+            Assert.Equal((maxHealth, health, def, speed, 0f), (stats.GetMaxHealth(), stats.GetHealth(), stats.GetDef(),
+                Play.Player.GetComponent<MovementScript>().GetAcceleration(), Play.Player.GetComponent<OffensiveStats>().GetAttackPercent()));
             Assert.Equal(rooms, RoomGenerator.Instance.rooms.Count);
             Assert.True(RoomGenerator.Instance.rooms[4].isCleared);
             Assert.Equal(rooms, Play.Find("Minimap").transform.childCount);
             Assert.Equal(new[] { "Sword", "Saber" }, InventoryManager.Instance.GetWeaponSlotsItem().Take(2).Select(i => i?.name));
-            Assert.Equal("Sword", InventoryManager.Instance.GetActiveSlotItem()?.name);
+            Assert.Equal("Saber", InventoryManager.Instance.GetActiveSlotItem()?.name);
+            Assert.Single(InventoryManager.Instance.GetActiveSlot().GetComponentsInChildren<InventoryItem>());
+            Assert.Equal("PlungeSaberIcon", Bar("WeaponAbilityIcon").sprite.name);
+            Assert.Equal(1.2f, Play.Find("AttackPoint").transform.localPosition.y);
             Assert.Equal("LeatherArmor", InventoryManager.Instance.GetArmourSlotItem()?.name);
             Assert.Null(InventoryManager.Instance.GetArtefactSlotItem());
             Assert.Empty(play.Errors);
+
+            play.Do("press F11", "press KeypadDivide");
+            position = Play.Player.transform.position;
+            rooms = RoomGenerator.Instance.rooms.Count;
         }
         using (Play again = new Play(7, data))
         {
@@ -146,6 +156,12 @@ public class ProgressTests
             Assert.Equal(coins + " coins", Text("CoinsText"));
             Assert.Equal(health / maxHealth, Bar("HealthBar").fillAmount, 3);
             Assert.Equal(Xp.GetXpPercentage(), Bar("XPBar").fillAmount);
+            Assert.InRange(Play.Player.GetComponent<MovementScript>().GetAcceleration(), 7f, 12f);
+            again.Walk("Horizontal", -16);
+            Assert.All(Play.Spawned("Enemy"), e => Assert.Equal(33f, e.GetComponent<DefensiveStats>().GetHealth(), 3));
+            Assert.NotEmpty(Play.Spawned("Enemy"));
+            again.Do("press F11");
+            Assert.Equal(3, RoomGenerator.Instance.GetCurrentLevel());
             again.Do("press DownArrow");
             Assert.False(File.Exists(Path.Combine(data, "gamesave.dat")));
         }
