@@ -307,9 +307,9 @@ public class BossScript : MonoBehaviour
 
             if (playerStats != null && playerMovement != null && !playerMovement.IsInvincible())
             {
-                // The upper bound is exclusive, e.g. bounds 5 and 10 give 5-9. Equal bounds always
-                // return that value.
-                int damage = Random.Range((int)damageEnemyLower, (int)damageEnemyUpper);
+                // The int overload excludes its max, so the upper bound gets + 1, e.g. bounds 5 and
+                // 10 give 5-10.
+                int damage = Random.Range((int)damageEnemyLower, (int)damageEnemyUpper + 1);
                 playerMovement.IsHit(attackDirection);
                 playerStats.ChangeHealth(damage, false);
                 Debug.Log(damage);
@@ -341,9 +341,8 @@ public class BossScript : MonoBehaviour
                 // damages anything in range that has DefensiveStats.
                 if (playerStats != null)
                 {
-                    // 1.5 times the damage bounds, truncated, e.g. 5 and 10 become 7 to 14 (the
-                    // upper bound is exclusive).
-                    int damage = Random.Range((int)(damageEnemyLower * 1.5f), (int)(damageEnemyUpper * 1.5f));
+                    // 1.5 times the damage bounds, truncated, e.g. 5 and 10 become 7 to 15.
+                    int damage = Random.Range((int)(damageEnemyLower * 1.5f), (int)(damageEnemyUpper * 1.5f) + 1);
                     playerStats.ChangeHealth(damage, false);
                 }
             }
@@ -406,9 +405,9 @@ public class BossScript : MonoBehaviour
         texture.SetPixels(colors);
         texture.Apply();
         
-        // At the default 100 pixels per unit this sprite is about 2.56 units wide, and
-        // ShowRangeIndicator then scales it by the diameter.
-        Sprite sprite = Sprite.Create(texture, new Rect(0, 0, 256, 256), new Vector2(0.5f, 0.5f));
+        // At 240 pixels per unit the 240 px ring is one unit across, so ShowRangeIndicator's
+        // scale by the diameter gives the attack's real size.
+        Sprite sprite = Sprite.Create(texture, new Rect(0, 0, 256, 256), new Vector2(0.5f, 0.5f), 240f);
         renderer.sprite = sprite;
         
         indicator.SetActive(false);

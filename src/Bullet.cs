@@ -17,6 +17,7 @@ public class Bullet : MonoBehaviour
     /// </summary>
     private double distanceNormalized;
     private Vector3 initialPosition;
+    private bool hasHit;
 
     public void SetDirection(Vector3 direction)
     {
@@ -54,8 +55,11 @@ public class Bullet : MonoBehaviour
 
     void OnTriggerEnter2D(Collider2D other)
     {
-        if (other.CompareTag("Enemy"))
+        if (other.CompareTag("Enemy") && !hasHit)
         {
+            // Destroy waits for the frame's end, so a second enemy touched in the same step is
+            // passed over.
+            hasHit = true;
             other.GetComponent<DefensiveStats>().ChangeHealth(dmg, false);
 
             if(other.GetComponent<EnemyScript>() != null) 

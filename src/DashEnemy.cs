@@ -51,6 +51,10 @@ public class DashEnemy : MonoBehaviour {
     }
 
     public void Update() {
+        // After the player's death there is no one left to chase.
+        if (target == null) {
+            return;
+        }
         switch (state) {
             case State.FollowingPlayer:
                 FindPath(seeker.position, target.position);
@@ -251,7 +255,7 @@ public class DashEnemy : MonoBehaviour {
 
             if (playerStats != null && playerMovement != null && !playerMovement.IsInvincible())
             {
-                int damage = Random.Range((int)damageEnemyLower, (int)damageEnemyUpper);
+                int damage = Random.Range((int)damageEnemyLower, (int)damageEnemyUpper + 1);
                 playerMovement.IsHit(attackDirection);
                 playerStats.ChangeHealth(damage, false);
                 Debug.Log(damage);

@@ -16,10 +16,14 @@ public class DefensiveStats : MonoBehaviour
 	[SerializeField] private float def;
     [SerializeField] private float xpOnDeath;
     [SerializeField] private int coinOnDeath;
-	private float damageMultiplier;
+	private float damageMultiplier = 1;
+
+	public float GetDamageMultiplier() {
+		return damageMultiplier;
+	}
 
 	public void SetDamageMultiplier(float newMultiplier) {
-		damageMultiplier *= newMultiplier;
+		damageMultiplier = newMultiplier;
 	}
 
 	public float GetHealth()
@@ -91,11 +95,17 @@ public class DefensiveStats : MonoBehaviour
 		}
 		if (health - valChange <= 0)
 		{
-			OnDeathStatus?.Invoke(this, new OnDeathStatusEventArgs
-			{ 
-				xp = xpOnDeath, coins = coinOnDeath
-			});
-			Destroy(this.gameObject);
+			// Health stays at 0 until the deferred Destroy, so a second blow in the same frame does
+			// not die again.
+			if (health > 0)
+			{
+				OnDeathStatus?.Invoke(this, new OnDeathStatusEventArgs
+				{ 
+					xp = xpOnDeath, coins = coinOnDeath
+				});
+				Destroy(this.gameObject);
+			}
+			health = 0;
 		}
 		else if (health-valChange>maxHealth)
         {

@@ -185,9 +185,9 @@ public class EnemyScript : MonoBehaviour
         if (CanHit() && distance <= attackRangeEnemy)
         {
             audioManager.PlaySFX(audioManager.enemyAttack);
-            // The int overload excludes the upper bound and truncates the floats. Bounds 5 and 8
-            // give 5, 6 or 7, and equal bounds always give that value.
-            int pom = Random.Range((int)damageEnemyLower, (int)damageEnemyUpper);
+            // The int overload excludes its max, so the upper bound gets + 1; the floats are
+            // truncated. Bounds 5 and 8 give 5, 6, 7 or 8.
+            int pom = Random.Range((int)damageEnemyLower, (int)damageEnemyUpper + 1);
             playerDefensiveStats.ChangeHealth(pom, false);
             Debug.Log("Enemy hit player for: " + pom + " damage!");
             lastAttackTime = Time.time; // Update the last attack time

@@ -79,7 +79,7 @@ public class InventoryItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEn
 
             if (EventSystem.current.IsPointerOverGameObject() && Input.GetKeyDown(KeyCode.D))
             {
-                Destroy(item);
+                Destroy(gameObject);
             }
         }
     }
@@ -206,12 +206,25 @@ public class InventoryItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEn
                 else
                 {
 
-                    //ako vracamo item koji smo kupili ili ostavili na novom mjestu koje nije shop, ali je validno
-                    if (shop == true)
+                    // The occupying item cannot move to the origin slot, so the dragged item goes
+                    // back there: the stat changes above are undone and nothing is paid.
+                    if (InvParent.itemType == Item.ItemType.Artifact)
                     {
-                        XPManager.Instance.AddCoins(-price);
+                        InventoryManager.Instance.SetArtifactStats(item, -1);
                     }
-                    transform.SetParent(parentAfterDrag);
+                    if (InvPreviousParent.itemType == Item.ItemType.Artifact)
+                    {
+                        InventoryManager.Instance.SetArtifactStats(item, 1);
+                    }
+                    if (InvParent.itemType == Item.ItemType.Armor)
+                    {
+                        InventoryManager.Instance.SetArmorStats(item, -1);
+                    }
+                    if (InvPreviousParent.itemType == Item.ItemType.Armor)
+                    {
+                        InventoryManager.Instance.SetArmorStats(item, 1);
+                    }
+                    transform.SetParent(parentBeforeDrag);
                 }
 
 

@@ -360,7 +360,7 @@ public class InventoryManager : MonoBehaviour
 
         // All slots were checked and none holds an item, so the current selection and the active
         // slot stay as they are.
-        if (attempts == weaponSlots.Length)
+        if (!HasValidItem(weaponSlots[newValue]))
         {
             return;
         }

@@ -19,6 +19,11 @@ public class Pathfinding : MonoBehaviour
     }
     public void Update()
     {
+        // After the player's death there is no one left to chase.
+        if (target == null)
+        {
+            return;
+        }
         // The path is recomputed every frame. Node costs carry over between searches because the
         // nodes are shared grid objects.
         FindPath(seeker.position, target.position);

@@ -43,6 +43,7 @@ public class PlayerDebuff : MonoBehaviour
 
         maxHealth = defensiveStats.GetMaxHealth();
         def = defensiveStats.GetDef();
+        damageMultiplier = defensiveStats.GetDamageMultiplier();
         maxMana = manaStats.GetMaxMana();
         manaRegen = manaStats.GetManaRegen();
         attack = offensiveStats.GetAttack();

@@ -63,7 +63,8 @@ public class PlayerManaStats : MonoBehaviour
         if (manaRegenAmount == 0 || mana == maxMana)
             return;
 
-        mana += manaRegenAmount;
+        // The last step stops at the cap.
+        mana = Mathf.Min(mana + manaRegenAmount, maxMana);
         OnManaChanged?.Invoke(this,System.EventArgs.Empty);
     }
 

@@ -34,6 +34,12 @@ public class PlungeSaberLogic : MonoBehaviour
         Destroy(this);
     }
 
+    private void OnDestroy()
+    {
+        // A removed logic stops listening, so a later ability change does not run it again.
+        gameObject.GetComponent<AbilityUse>().OnAbilityChanged -= AbilityUse_OnAbilityChanged;
+    }
+
     public void Initialize(float radius, float dmg, LayerMask enemyLayers, float plungeMultiplier, float plungeDuration)
     {
         this.radius = radius;

@@ -20,6 +20,12 @@ public class QuickStrikeLogic : MonoBehaviour
         Destroy(this);
     }
 
+    private void OnDestroy()
+    {
+        // A removed logic stops listening, so a later ability change does not run it again.
+        gameObject.GetComponent<AbilityUse>().OnAbilityChanged -= AbilityUse_OnAbilityChanged;
+    }
+
     public void Initialize(int numberOfHits, LayerMask enemyLayers)
     {
         this.numberOfHits = numberOfHits;

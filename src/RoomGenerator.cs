@@ -117,8 +117,7 @@ public class RoomGenerator : MonoBehaviour
     }
     /// <summary>
     /// Finds the first slot whose cumulative weight reaches val, e.g. v = {30,70,100} and val 45
-    /// gives 1. Slot 0 is returned whenever the search reaches it, so any val at or below v[0]
-    /// lands there.
+    /// gives 1, and any val at or below v[0] gives 0.
     /// </summary>
     int BinarySearch(int roomNumber, float val, float[] v)
     {
@@ -127,7 +126,7 @@ public class RoomGenerator : MonoBehaviour
         while (st <= dr)
         {
             int mij = (st + dr) / 2;
-            if (mij == 0 || (val > v[mij - 1] && val <= v[mij]))
+            if (val <= v[mij] && (mij == 0 || val > v[mij - 1]))
             {
                 return mij;
             }
@@ -362,9 +361,9 @@ public class RoomGenerator : MonoBehaviour
                 shadowRooms.Add(rooms[i].index);
             } 
         }
-        // The int overload of Random.Range excludes its upper bound, so the last farthest room is
-        // never chosen when there are several.
-        int randomIndex=Random.Range(0, shadowRooms.Count-1);
+        // The int overload of Random.Range excludes its upper bound, so any of the farthest rooms
+        // can be chosen.
+        int randomIndex=Random.Range(0, shadowRooms.Count);
         rooms[shadowRooms[randomIndex]].roomType = RoomType.Boss;
         // The budget leaves out the spawn and boss rooms. Each loop keeps drawing until it hits a
         // Regular room.
@@ -766,7 +765,7 @@ public class RoomGenerator : MonoBehaviour
         foreach (RoomInterior inter in roomInteriors[room.roomInteriorIndex].interior)
         {
             Vector3Int t = new Vector3Int(room.lin * constLin + inter.lin, room.col * constCol + inter.col, 0);
-            roomInteror.SetTile(t, outerWallTile);
+            roomInteror.SetTile(t, innerWallTile);
         }
     }
     public List<RoomData> getRoomData()

@@ -213,7 +213,8 @@ public class SaveSerial : MonoBehaviour
 			try
 			{
 				BinaryFormatter formatter = new BinaryFormatter();
-				FileStream stream = new FileStream(path, FileMode.Open);
+				// Closed however the load ends: an early return or a failed read.
+				using FileStream stream = new FileStream(path, FileMode.Open);
 				
 				// Find the player and XPManager
 				GameObject player = GameObject.FindGameObjectWithTag("Player");

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -15,6 +16,8 @@ public class ShockwaveLogic : MonoBehaviour
     private GameObject smokeAnimation;
 
     private CircleCollider2D circleCollider;
+    // A knocked-back enemy can leave the ring and enter it again, so each one is remembered.
+    private HashSet<Collider2D> enemiesHit = new HashSet<Collider2D>();
 
     private AudioManager audioManager;
   
@@ -34,6 +37,12 @@ public class ShockwaveLogic : MonoBehaviour
         Destroy(circleCollider);
         Destroy(smokeAnimation);
         Destroy(this);
+    }
+
+    private void OnDestroy()
+    {
+        // A removed logic stops listening, so a later ability change does not run it again.
+        gameObject.GetComponent<AbilityUse>().OnAbilityChanged -= AbilityUse_OnAbilityChanged;
     }
 
     /// <summary>
@@ -78,7 +87,7 @@ public class ShockwaveLogic : MonoBehaviour
 
     void OnTriggerEnter2D(Collider2D other)
     {
-        if (other.CompareTag("Enemy"))
+        if (other.CompareTag("Enemy") && enemiesHit.Add(other))
         {
             other.GetComponent<DefensiveStats>().ChangeHealth(dmg, false);
 

@@ -163,9 +163,9 @@ public class SpawnInRoom : MonoBehaviour
 			// frame.
 			Item item = worldItem.PickItemShopPool(this.randomItem);
 			this.randomItem = UnityEngine.Random.Range(1, 100);
-			// The temporary WorldItem is only a picker for the shop pool; destroying it leaves the
-			// Item reference passed to the shopkeeper.
-			UnityEngine.Object.Destroy(worldItem);
+			// The temporary WorldItem is only a picker for the shop pool; destroying its object leaves
+			// the Item reference passed to the shopkeeper.
+			UnityEngine.Object.Destroy(worldItem.gameObject);
 			// Same pattern as the item roll: this slot uses the current price, the next slot gets
 			// the new one.
 			component.SetItem(i, this.randomPrice, item);

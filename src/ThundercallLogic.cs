@@ -73,9 +73,9 @@ public class ThundercallLogic : MonoBehaviour
                 enemyFound = true;
             }
 
-            // Offset is relative to the parent because the bolt is parented with local coordinates
-            // below; this requires the player to have a parent transform.
-            thunderAnimation = Instantiate(animationPrefab, other.transform.position - this.transform.parent.position, Quaternion.identity);
+            // Offset is relative to this object because the bolt is parented to it with local
+            // coordinates below.
+            thunderAnimation = Instantiate(animationPrefab, other.transform.position - this.transform.position, Quaternion.identity);
             thunderAnimation.transform.SetParent(gameObject.transform, false);
 
             // Each bolt lives 0.4 seconds, or less if this component's object is destroyed first.

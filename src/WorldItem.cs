@@ -119,8 +119,7 @@ public class WorldItem : MonoBehaviour
 
             if (randomNumber <= cumulativeDropChance)
             {
-                RerollArmor(poolItem.item);
-                return poolItem.item;
+                return RerollArmor(poolItem.item);
             }
         }
         return null;
@@ -142,24 +141,26 @@ public class WorldItem : MonoBehaviour
 
             if (randomNumber <= cumulativeDropChance)
             {
-                RerollArmor(poolItem.item);
-                return poolItem.item;
+                return RerollArmor(poolItem.item);
             }
         }
         return null;
     }
 
     /// <summary>
-    /// Rerolls the shared asset's stats, then swaps in a fresh ArmorStats instance so that this
-    /// drop's stats are not tied to the shared asset.
+    /// Rolls the stats of this drop's own copy of the pooled item, then swaps in a fresh ArmorStats
+    /// instance, so that the drop's stats are tied neither to the shared asset nor to another drop.
     /// </summary>
-    private void RerollArmor(Item item)
+    private Item RerollArmor(Item item)
     {
         if (item.type != Item.ItemType.Armor)
         {
             Debug.Log("NOT ARMOR");
-            return;
+            return item;
         }
+
+        item = Instantiate(item);
+        item.armorStats = Instantiate(item.armorStats);
 
         int dungeonLvl = RoomGenerator.Instance.GetCurrentLevel();
 
@@ -172,5 +173,6 @@ public class WorldItem : MonoBehaviour
         ArmorStats newArmor = ScriptableObject.CreateInstance<ArmorStats>();
         newArmor.SetArmorStat(item, randomHealth, randomDef, randomMovement);
         item.armorStats = newArmor;
+        return item;
     }
 }

@@ -45,7 +45,7 @@ public class XPManager : MonoBehaviour
         {
             Debug.Log("XPPP");
             // Keeps the overflow: with threshold 100 and 130 XP, 30 carries into the next level.
-            xpLevel %= experienceThreshold[currentLevel];
+            xpLevel -= experienceThreshold[currentLevel];
             currentLevel++;
             AbilityChoice();
             OnLevelUp?.Invoke(this, System.EventArgs.Empty);

@@ -44,6 +44,9 @@ public class DungeonTests
         play.StartRun();
         AssertLevel();
         AssertTiles();
+        // The weighted pick finds the slot whose cumulative weight first reaches the value.
+        System.Reflection.MethodInfo search = typeof(RoomGenerator).GetMethod("BinarySearch", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        Assert.Equal(new object[] { 0, 1, 1 }, new[] { 20f, 45f, 100f }.Select(v => search.Invoke(RoomGenerator.Instance, new object[] { 2, v, new[] { 30f, 100f } })));
         Assert.Equal(RoomType.Spawn, Rooms[0].roomType);
         Assert.Contains(Rooms, r => r.roomType == RoomType.Shop);
         // The spawn room's left side opens on a bridge: no wall in the doorway, walls beside it.
@@ -136,7 +139,7 @@ public class DungeonTests
     [Theory]
     [InlineData(2, "Horizontal", "Explorer")]
     [InlineData(5, "Vertical", "Mana")]
-    [InlineData(11, "Vertical", "Defensive")]
+    [InlineData(24, "Horizontal", "Defensive")]
     public void ChallengeRoomDebuffsThePlayerUntilCleared(int seed, string axis, string debuff)
     {
         using Play play = new Play(seed);
@@ -154,12 +157,14 @@ public class DungeonTests
         GameObject flashLight = Play.Field<GameObject>(PlayerDebuff.Instance, "flashLight");
         Assert.Equal(debuff == "Explorer", flashLight.activeSelf);
         Assert.Equal(debuff == "Mana" ? 0 : regen, player.GetComponent<PlayerManaStats>().GetManaRegen());
+        Assert.Equal(debuff == "Defensive" ? 50 : 1, player.GetComponent<DefensiveStats>().GetDamageMultiplier());
 
         play.KillAll();
         Assert.True(SpawnInRoom.Instance.GetCurrentRoomData().isCleared);
         Assert.False(flashLight.activeSelf);
         Assert.Equal(regen, player.GetComponent<PlayerManaStats>().GetManaRegen());
         Assert.Equal(speed, player.GetComponent<MovementScript>().GetAcceleration());
+        Assert.Equal(1f, player.GetComponent<DefensiveStats>().GetDamageMultiplier());
         Assert.Empty(play.Errors);
     }
 
@@ -177,13 +182,20 @@ public class DungeonTests
         Assert.Empty(Play.Spawned("WorldItem"));
         InventoryManager inventory = InventoryManager.Instance;
         List<string> held = inventory.GetInventorySlotsItem().Concat(new[] { inventory.GetArmourSlotItem(), inventory.GetArtefactSlotItem() })
-            .Where(i => i != null).Select(i => i.name).ToList();
+            .Where(i => i != null).Select(i => i.imageName).ToList();
         Assert.Equal(names.OrderBy(n => n), held.OrderBy(n => n));
         Item armor = inventory.GetArmourSlotItem();
         Assert.NotNull(armor);
         Assert.True(armor.armorStats.GetArmorStat().isSet);
         Assert.Equal(100 + armor.armorStats.GetArmorStat().maxHealth, health.GetMaxHealth());
         Assert.Equal(2 + armor.armorStats.GetArmorStat().def, health.GetDef());
+
+        // Two drops of the same pooled armor each keep their own roll.
+        WorldItem pool = Play.Field<WorldItem>(SpawnInRoom.Instance, "worldItem");
+        Item first = pool.PickItemTreasurePool(1);
+        ArmorStats.ArmorStat firstStats = first.armorStats.GetArmorStat();
+        Assert.NotSame(first, pool.PickItemTreasurePool(1));
+        Assert.Equal(firstStats, first.armorStats.GetArmorStat());
     }
 
     [Fact]

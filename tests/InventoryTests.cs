@@ -25,6 +25,7 @@ public class InventoryTests
         Assert.All(prices, p => Assert.InRange(p, 100, 139));
         string[] stock = Enumerable.Range(0, 3).Select(i => In("ShopSlot" + i)).ToArray();
         Assert.All(stock, Assert.NotNull);
+        Assert.DoesNotContain(Engine.Objects, g => g.name.StartsWith("WorldItem"));
 
         play.Do("drag ShopSlot1 InventorySlot0");
         Assert.Equal(stock[1], In("ShopSlot1"));
@@ -56,6 +57,10 @@ public class InventoryTests
         Assert.Equal(0f, Play.Player.GetComponent<OffensiveStats>().GetAttackPercent());
         play.Do("drag InventorySlot1 ArmorSlot");
         Assert.Equal(new[] { "LeatherArmor", "LeatherArmor" }, new[] { In("ArmorSlot"), In("InventorySlot1") });
+        Assert.Equal(100 + armorHealth, Health.GetMaxHealth());
+        play.Do("drag ArmorSlot InventorySlot2");
+        Assert.Equal("LeatherArmor", In("ArmorSlot"));
+        Assert.Single(Play.Find("InventorySlot2").GetComponentsInChildren<InventoryItem>());
         Assert.Equal(100 + armorHealth, Health.GetMaxHealth());
         play.Do("drag ArmorSlot InventorySlot3");
         Assert.Equal(100f, Health.GetMaxHealth());

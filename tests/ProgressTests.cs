@@ -32,7 +32,8 @@ public class ProgressTests
         Assert.Equal(1f, Time.timeScale);
         Assert.Null(Play.Find("LevelUp"));
 
-        Xp.AddXp(100);
+        Xp.AddXp(200);
+        Assert.Equal(120f, Xp.GetCurrentXp());
         string ignored = Text("AbilityName");
         play.Do("button XPManager Ignore");
         Assert.Equal(offered, Play.Get<AbilityUse>("CharacterAbility").GetAbilitySO().name);

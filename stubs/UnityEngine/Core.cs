@@ -162,7 +162,7 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, isAsset = true };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) => new Sprite { texture = texture, isAsset = true };
         /// <summary>A blank placeholder sprite (no pixels) standing for missing art.</summary>
         public static Sprite Blank(string name) => new Sprite { name = name, isAsset = true };
     }

@@ -135,7 +135,13 @@ namespace UnityEngine
             if (obj is GameObject go)
             {
                 foreach (Transform child in go.transform.children.ToList()) Kill(child.gameObject);
-                foreach (Component c in go.components.ToList()) Kill(c);
+                // As in the engine, each OnDestroy runs while the object still holds all its components.
+                foreach (MonoBehaviour b in go.components.OfType<MonoBehaviour>().Where(b => b.awoken).ToList()) Call(b, "OnDestroy");
+                foreach (Component c in go.components.ToList())
+                {
+                    c.destroyed = true;
+                    if (!(c is Transform)) go.components.Remove(c);
+                }
                 go.transform.parent?.children.Remove(go.transform);
             }
             else if (obj is Component c)
@@ -279,11 +285,19 @@ namespace UnityEngine
 
         /// <summary>
         /// Clones an object with its children and components. Serialized fields are copied, and every
-        /// reference into the original is pointed at its counterpart in the clone.
+        /// reference into the original is pointed at its counterpart in the clone. A scriptable object
+        /// is copied field by field into a new, non-asset object; those that a cloned object refers to
+        /// stay shared.
         /// </summary>
         internal static T Clone<T>(T original, Transform parent, bool placed, Vector3 position, Quaternion rotation) where T : Object
         {
-            if (original is ScriptableObject) return original;
+            if (original is ScriptableObject)
+            {
+                T made = (T)original.Copy();
+                made.isAsset = false;
+                made.name = original.name + "(Clone)";
+                return made;
+            }
             GameObject source = original as GameObject ?? (original as Component).gameObject;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             bool wasBuilding = BuildingAssets;

@@ -21,6 +21,7 @@ namespace UnityEngine
         }
 
         internal static bool Dead(Object o) => o is null || o.destroyed;
+        internal Object Copy() => (Object)MemberwiseClone();
 
         /// <summary>A destroyed object compares equal to null, as in the engine.</summary>
         public static bool operator ==(Object a, Object b)
