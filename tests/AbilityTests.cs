@@ -163,6 +163,9 @@ public class AbilityTests
         Assert.Empty(play.Errors);
         Assert.InRange(At("Player").x, 9 + 15 * 0.3f - 0.1f, 9 + 15 * 0.32f + 0.1f);
         Assert.Equal(new[] { 16f, 16f, 30f }, enemies.Select(e => e.GetHealth()));
+        play.Do("frames 200", "press E", "press Escape", "button PauseMenu ReturnToMenu", "frames 1");
+        Assert.Equal("MainMenuScene", Engine.ActiveScene);
+        Assert.Empty(play.Errors);
     }
 
     [Fact]
